@@ -1,0 +1,6 @@
+namespace TelteVio
+{
+    public partial class Survey
+    {
+    }
+}
