@@ -81,13 +81,13 @@ namespace TelteVio
             }
         }
 
-        public string GetPolLayer(AcadLWPolyline polyline)
+        public string GetPolLayer(dynamic polyline)
         {
             try { return polyline?.Layer; }
             catch { return null; }
         }
 
-        public string Get3DPolyLayer(Acad3DPolyline polyline)
+        public string Get3DPolyLayer(dynamic polyline)
         {
             if (polyline == null) return null;
 
@@ -102,7 +102,7 @@ namespace TelteVio
             }
         }
 
-        public string GetMLayer(AcadMLine mline)
+        public string GetMLayer(dynamic mline)
         {
             try { return mline?.Layer; }
             catch { return null; }
