@@ -638,7 +638,7 @@ namespace TelteVio
             this.button94.Text = "🔄";
             this.button94.UseVisualStyleBackColor = true;
             this.button94.Click += new System.EventHandler(this.button94_Click);
-            this.imageList1.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("imageList1.ImageStream")));
+            this.imageList1.Images.AddRange(new System.Drawing.Image[] { global::TelteVio.Properties.Resources.B_share_3917574, global::TelteVio.Properties.Resources.B_sliders_3917103, global::TelteVio.Properties.Resources.B_thumbtack_5074129, global::TelteVio.Properties.Resources.W_location_crosshairs, global::TelteVio.Properties.Resources.B_tacheometer });
             this.imageList1.TransparentColor = System.Drawing.Color.Transparent;
             this.imageList1.Images.SetKeyName(0, "B_share-3917574.png");
             this.imageList1.Images.SetKeyName(1, "B_sliders-3917103.png");

@@ -1,0 +1,53 @@
+using System;
+using System.Windows.Forms;
+using TelteVio.Devices;
+
+namespace TelteVio
+{
+    public partial class MainForm : Form
+    {
+        /// <summary>
+        /// acad exists before Survey, whose AutoCAD service needs it. The Voice box is TextBox30
+        /// (next to the headset Button3); with radioButton1 ("Планшет") checked, voice stops
+        /// when the box loses focus.
+        /// </summary>
+        public MainForm()
+        {
+            CurrentInstance = this;
+            InitializeComponent();
+
+            acadInstance = new acad();
+            serialTS = new Serial_TS(this);
+            survey = new Survey(serialGnss, serialTS, this, acadInstance, new Station());
+            voice = new Voice(TextBox30, radioButton1, this);
+
+            InitializeUpdater();
+
+            _deviceManager = DeviceManager.Instance;
+            _deviceSettings = DeviceSettings.LoadSettings();
+
+            InitializeTabEditing();
+            SetupRightClickForSpecificButtons();
+            SetupLongPressForAllButtons();
+
+            _deviceManager.AnyDeviceStatusChanged += OnAnyDeviceStatusChanged;
+            _deviceManager.AnyDeviceDataReceived += OnAnyDeviceDataReceived;
+
+            FormClosing += MainForm_FormClosing;
+            Deactivate += MainForm_Deactivate;
+        }
+
+        /// <summary>
+        /// The coordinate-system list is filled before the settings are read, so the saved
+        /// filesSC_ComboBox entry can select an existing item.
+        /// </summary>
+        private async void MainForm_Load(object sender, EventArgs e)
+        {
+            LoadProj4Files();
+            LoadSettings();
+            SwitchTheme(RadioButton3.Checked);
+
+            await AutoConnectDevicesAsync();
+        }
+    }
+}
