@@ -11,6 +11,8 @@ using static TelteVio.LaserMessageParser;
 using TelteVio;
 
 
+namespace TelteVio
+{
 public class NmeaDataProcessor
 {
     private GpsData currentGpsData;
@@ -774,7 +776,7 @@ public class NmeaDataProcessor
                 var local = transformer.TransformFromWgs84(longitude, latitude, altitude, fileContent);
 
                 // В протоколе координаты идут в порядке (x, y, z)
-                return Tuple.Create(local.mapX, local.mapY, local.qheight);
+                return Tuple.Create(local.Item1, local.Item2, local.Item3);
             }
 
 
@@ -814,7 +816,7 @@ public Tuple<double, double, double> TransformCoordinates_RTCM(double latitude, 
                 rtcmConverter);
 
             // В протоколе координаты идут в порядке (x, y, z)
-            return Tuple.Create(local.mapX, local.mapY, local.qheight);
+            return Tuple.Create(local.Item1, local.Item2, local.Item3);
         }
     }
     catch (Exception ex)
@@ -976,4 +978,5 @@ public Tuple<double, double, double> TransformCoordinates_RTCM(double latitude, 
 
 
 
+}
 }

@@ -53,6 +53,16 @@ namespace TelteVio.Devices
 
         protected override async Task InitializeDeviceAsync()
         {
+            // The long pauses space out the start-up queries so each reply can arrive before the
+            // next query is sent.
+            await Task.Delay(2000);
+            await get_features();
+            await Task.Delay(3000);
+            await gps_ver();
+            await Task.Delay(3000);
+            await GPSver();
+            await Task.Delay(3000);
+            await get_antenna();
         }
 
         private void OnDeviceConnected(object? sender, IDevice device)
