@@ -8,7 +8,6 @@ using TelteVio.Devices;
 using System.Collections.Concurrent;
 using System.Net.Sockets;
 using DotSpatial.Projections;
-using OSGeo.OGR;
 using System.Text.Json;
 
 namespace TelteVio

@@ -14,7 +14,6 @@ using System.Linq;
 using System.Net.Http;
 using System.Net.NetworkInformation;
 using System.Runtime.CompilerServices;
-using System.Speech.Recognition;
 using System.Speech.Synthesis;
 using System.Threading;
 using System.Windows.Forms;

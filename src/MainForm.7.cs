@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Net.Sockets;
 using System.Text.Json;
 using System.Windows.Forms;
-using Windows.Devices.Geolocation;
 using WindowsInput;
 
 namespace TelteVio

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Speech.Synthesis;
-using System.Speech.Recognition;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using Microsoft.Win32;

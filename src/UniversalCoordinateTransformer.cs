@@ -59,7 +59,7 @@ namespace TelteVio
                     // The change is made on the clone, and both instances are disposed by the
                     // using blocks.
                     target.PromoteTo3D(null);
-                    using (var transform = new CoordinateTransformation(wgs84, target))
+                    using (var transform = new OSGeo.OSR.CoordinateTransformation(wgs84, target))
                     {
                         double[] points = new double[] { longitude, latitude, altitude };
                         transform.TransformPoint(points);
@@ -271,7 +271,7 @@ namespace TelteVio
                         // ВАЖНО: поднимаем в 3D!
                         targetSr.PromoteTo3D(null);
                         // Создаем преобразование
-                        using (var transform = new CoordinateTransformation(sourceSr, targetSr))
+                        using (var transform = new OSGeo.OSR.CoordinateTransformation(sourceSr, targetSr))
                         {
                             // Выполняем преобразование с высотой
                             double[] points = new double[] { longitude, latitude, altitude };

@@ -15,8 +15,6 @@ using MathNet.Numerics.LinearAlgebra;
 using MathNet.Numerics.LinearAlgebra.Double;
 using Microsoft.Win32;
 using Newtonsoft.Json.Linq;
-using Windows.Management.Policies;
-using Windows.Management;
 
 namespace TelteVio
 {

@@ -1,5 +1,3 @@
-using AcadLib;
-using MapCamera.CSTCLASS;
 using TelteVio.AutoCAD;
 using System;
 using System.Collections.Generic;

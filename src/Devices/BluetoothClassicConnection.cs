@@ -2,6 +2,7 @@ using System;
 using System.Threading.Tasks;
 using InTheHand.Net.Sockets;
 using InTheHand.Net.Bluetooth;
+using InTheHand.Net;
 using System.IO;
 
 namespace TelteVio.Devices

@@ -6,9 +6,7 @@ using System.Text;
 using System.Text.Json;
 using MaxRev.Gdal.Core;
 using Newtonsoft.Json.Linq;
-using OSGeo.OGR;
 using OSGeo.OSR;
-using TelteVio.Models;
 
 namespace TelteVio.Devices
 {
@@ -47,8 +45,8 @@ namespace TelteVio.Devices
 
         private SpatialReference _wgs84SRS;
         private SpatialReference _localSRS;
-        private CoordinateTransformation _wgs84ToLocal;
-        private CoordinateTransformation _localToWgs84;
+        private OSGeo.OSR.CoordinateTransformation _wgs84ToLocal;
+        private OSGeo.OSR.CoordinateTransformation _localToWgs84;
 
         private HelmertParameters _helmertParams;
         private MolodenskiBadekasParameters _molodenskiBadekasParams;
@@ -462,8 +460,8 @@ namespace TelteVio.Devices
                 }
 
                 // ✅ 2. Только теперь создаем трансформер
-                _wgs84ToLocal = new CoordinateTransformation(targetGeogSRS, _localSRS,null);
-                _localToWgs84 = new CoordinateTransformation(_localSRS, targetGeogSRS,null);
+                _wgs84ToLocal = new OSGeo.OSR.CoordinateTransformation(targetGeogSRS, _localSRS,null);
+                _localToWgs84 = new OSGeo.OSR.CoordinateTransformation(_localSRS, targetGeogSRS,null);
 
                 // IsReady becomes true only after both transformations are constructed. Any
                 // exception above leaves it false.
