@@ -6,9 +6,7 @@ using System.Text;
 using System.Text.Json;
 using MaxRev.Gdal.Core;
 using Newtonsoft.Json.Linq;
-using OSGeo.OGR;
 using OSGeo.OSR;
-using TelteVio.Models;
 
 namespace TelteVio.Devices
 {
