@@ -10,7 +10,7 @@ namespace TelteVio
     public partial class acad
     {
         // Попытка подключения к запущенному AutoCAD
-        private bool TryConnectToRunning(string preferredProgId = null)
+        internal bool TryConnectToRunning(string preferredProgId = null)
         {
             // Список возможных ProgID для разных версий AutoCAD
             var progIds = new List<string>();
