@@ -7,8 +7,6 @@ using System.Windows.Forms;
 using TelteVio.Devices;
 using System.Collections.Concurrent;
 using System.Net.Sockets;
-using DotSpatial.Projections;
-using OSGeo.OGR;
 using System.Text.Json;
 
 namespace TelteVio

@@ -12,10 +12,6 @@ using System.Threading.Tasks;
 using System.Timers;
 using System.Windows.Forms;
 using System.Xml.Linq;
-using InTheHand.Net.Bluetooth;
-using Wit.Sdk.Modular.Sensor.Modular800Dw20.Example.CShape;
-using WindowsInput;
-using WindowsInput.Native;
 using System.Linq; 
 
 namespace TelteVio

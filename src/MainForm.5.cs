@@ -1,5 +1,3 @@
-using DotSpatial.Projections;
-using MaxRev.Gdal.Core;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
@@ -14,14 +12,10 @@ using System.Linq;
 using System.Net.Http;
 using System.Net.NetworkInformation;
 using System.Runtime.CompilerServices;
-using System.Speech.Recognition;
 using System.Speech.Synthesis;
 using System.Threading;
 using System.Windows.Forms;
-using WindowsInput;
-using WindowsInput.Native;
 using Action = System.Action;
-using MathNet.Numerics;
 
 namespace TelteVio
 {

@@ -1098,7 +1098,7 @@ namespace TelteVio
 
         }
 
-        private async void Button22_Click(object sender, EventArgs e)
+        public async void Button22_Click(object sender, EventArgs e)
         {
             if (acadInstance != null && acadInstance.IsConnected)
             {
@@ -1164,10 +1164,10 @@ namespace TelteVio
             }
             else
             {
-                Color iconColor = ThemeManager.GetColor(ThemeManager.IconColorType.Accent, isLightTheme);
+                Color iconColor = ThemeManager.GetColor(ThemeManager.IconColorType.Accent, main_isLightTheme);
                 // Within the stakeout tolerance the value turns Secondary, otherwise it stays
                 // Accent. With a tolerance of 0.02, 0.015 shows Secondary and 0.025 shows Accent.
-                if (data <= survey.dopuskstake_dist) { iconColor = ThemeManager.GetColor(ThemeManager.IconColorType.Secondary, isLightTheme); }
+                if (Math.Abs(data) <= survey.dopuskstake_dist) { iconColor = ThemeManager.GetColor(ThemeManager.IconColorType.Secondary, main_isLightTheme); }
                 // The value is rounded away from zero to three fixed decimals. For example, 1.2344
                 // gives "1.234" and 0.0004 gives "0.000".
                 string dist = (Math.Round(data, 3, MidpointRounding.AwayFromZero)).ToString("F3");
@@ -1210,9 +1210,9 @@ namespace TelteVio
             }
             else
             {
-                Color iconColor = ThemeManager.GetColor(ThemeManager.IconColorType.Accent, isLightTheme);
+                Color iconColor = ThemeManager.GetColor(ThemeManager.IconColorType.Accent, main_isLightTheme);
                 // Elevation is compared with the same tolerance as the horizontal distance.
-                if (data <= survey.dopuskstake_dist) { iconColor = ThemeManager.GetColor(ThemeManager.IconColorType.Secondary, isLightTheme); }
+                if (Math.Abs(data) <= survey.dopuskstake_dist) { iconColor = ThemeManager.GetColor(ThemeManager.IconColorType.Secondary, main_isLightTheme); }
                 string elev = (Math.Round(data, 3, MidpointRounding.AwayFromZero)).ToString("F3");
                 if (Label18.InvokeRequired)
                 {
