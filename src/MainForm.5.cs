@@ -20,7 +20,6 @@ using System.Windows.Forms;
 using WindowsInput;
 using WindowsInput.Native;
 using Action = System.Action;
-using MathNet.Numerics;
 
 namespace TelteVio
 {
