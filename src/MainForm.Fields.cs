@@ -286,14 +286,14 @@ namespace TelteVio
         // Objects the constructor creates (acadInstance before survey).
         public acad acadInstance;
         public Serial_TS serialTS;
-        private Serial_GNSS serialGnss;
+        private Serial_GNSS serialGnss = new Serial_GNSS();
         internal Station stationform;
         public Survey survey;
         public Voice voice;
         private DeviceManager _deviceManager;
         private List<DeviceSettings> _deviceSettings;
         private UpdateManager _updateManager;
-        private Version _currentVersion;
+        private Version _currentVersion = new Version(AppInfo.Version);
 
         // No class in the project provides it; it stays null and its one call site uses ?.
         private dynamic appSettings;

@@ -18,7 +18,8 @@ namespace TelteVio
 
             acadInstance = new acad();
             serialTS = new Serial_TS(this);
-            survey = new Survey(serialGnss, serialTS, this, acadInstance, new Station());
+            stationform = new Station();
+            survey = new Survey(serialGnss, serialTS, this, acadInstance, stationform);
             voice = new Voice(TextBox30, radioButton1, this);
 
             InitializeUpdater();
