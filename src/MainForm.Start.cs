@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Windows.Forms;
 using TelteVio.Devices;
 
@@ -14,6 +15,7 @@ namespace TelteVio
         public MainForm()
         {
             CurrentInstance = this;
+            Directory.CreateDirectory(appDataPath);
             InitializeComponent();
 
             acadInstance = new acad();

@@ -1,0 +1,60 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Windows.Forms;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace TelteVio.Tests
+{
+    /// <summary>
+    /// Points %APPDATA% (XDG_CONFIG_HOME under Mono) and HOME at a temporary folder before the
+    /// program reads them, and builds MainForm as Program.Main does once the licence check passed.
+    /// </summary>
+    public static class TestEnv
+    {
+        public static readonly string Root = Path.Combine(Path.GetTempPath(), "teltevio-tests-" + Process.GetCurrentProcess().Id);
+
+        static TestEnv()
+        {
+            Directory.CreateDirectory(Root);
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Root);
+            Environment.SetEnvironmentVariable("HOME", Root);
+            Directory.CreateDirectory(Path.Combine(Root, "TelteVio", "Coord_Systems"));
+        }
+
+        public static string AppData => Path.Combine(Root, "TelteVio");
+
+        /// <summary>A shown MainForm, its Load run.</summary>
+        public static MainForm NewMainForm()
+        {
+            var form = new MainForm();
+            form.Show();
+            Pump(200);
+            return form;
+        }
+
+        public static void Close(Form form)
+        {
+            form.Close();
+            form.Dispose();
+            Pump(50);
+        }
+
+        /// <summary>Runs the message loop until the condition holds or the time is up.</summary>
+        public static bool WaitFor(Func<bool> condition, int ms = 5000)
+        {
+            var sw = Stopwatch.StartNew();
+            while (sw.ElapsedMilliseconds < ms)
+            {
+                if (condition()) return true;
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(10);
+            }
+            return condition();
+        }
+
+        public static void Pump(int ms) => WaitFor(() => false, ms);
+    }
+}
