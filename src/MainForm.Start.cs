@@ -20,7 +20,7 @@ namespace TelteVio
 
             acadInstance = new acad();
             serialTS = new Serial_TS(this);
-            stationform = new Station();
+            stationform = new Station(this);
             survey = new Survey(serialGnss, serialTS, this, acadInstance, stationform);
             voice = new Voice(TextBox30, radioButton1, this);
 

@@ -25,7 +25,7 @@ namespace TelteVio
                 // interrupts the caller.
                 try
                 {
-                    await _autocadService.RotateBlockAsync(blockRef, angleRadians);
+                    await _autocadService.RotateBlockAsync((Autodesk.AutoCAD.Interop.Common.AcadBlockReference)blockRef, angleRadians);
                 }
                 catch (Exception ex)
                 {

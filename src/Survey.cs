@@ -56,6 +56,7 @@ namespace TelteVio
         public double angleRadians = 0.0;
         public double[] stake_coord = new double[] { 0.0, 0.0, 0.0 };
         object blockRef;
+        double[] circular_rover_pos; // camera position of the rover view (angleAsync)
         object textRef;
         object lineRef;
         object blockStakeRef;
