@@ -27,7 +27,7 @@ namespace TelteVio.Tests
             Assert.True(p.Parse("$INS.NAVI,345600.00,55.752057,37.609463,150.123,0.01,0.02,0.00,0.0100,0.0200,1.5708,0,0,0,0,0,0,0,0,1024,001E0400*00"));
             Assert.Equal(55.752057, p.Latitude, 6);
             Assert.Equal(37.609463, p.Longitude, 6);
-            Assert.Equal(90.0, p.HeadingDeg, 1);
+            Assert.Equal(1.5708, p.PathRad, 4);
             Assert.True(p.HasSolution);
         }
     }
