@@ -588,6 +588,8 @@ namespace TelteVio
                    p.LocalX.ToString("F3"),
                    p.LocalY.ToString("F3"),
                    p.LocalZ.ToString("F3"),
+                   p.UseInXY,
+                   p.UseInZ,
                    p.CalculatedX.ToString("F3"),
                    p.CalculatedY.ToString("F3"),
                    p.CalculatedZ.ToString("F3"),

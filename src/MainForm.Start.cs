@@ -36,6 +36,7 @@ namespace TelteVio
             _deviceManager.AnyDeviceStatusChanged += OnAnyDeviceStatusChanged;
             _deviceManager.AnyDeviceDataReceived += OnAnyDeviceDataReceived;
 
+            filesSC_ComboBox.SelectedIndexChanged += filesSC_ComboBox_SelectedIndexChanged;
             FormClosing += MainForm_FormClosing;
             Deactivate += MainForm_Deactivate;
         }

@@ -1,0 +1,170 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using Xunit;
+
+namespace TelteVio.Tests
+{
+    /// <summary>
+    /// Coordinate systems, the CoordinateTransformation window, voice, Help, update, the settings
+    /// tab and the Station window, each from the main window.
+    /// </summary>
+    public class MiscJobTests
+    {
+        const string Tmerc = "+proj=tmerc +lat_0=0 +lon_0=39 +k=1 +x_0=500000 +y_0=0 +ellps=WGS84 +units=m";
+        const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
+
+        /// <summary>
+        /// Plays a person at the modal windows a handler opens: notes each message box
+        /// (caption | text) and closes it; types the next queued name into a file dialog and
+        /// clicks its Open/Save button.
+        /// </summary>
+        sealed class Dialogs : IDisposable
+        {
+            public readonly List<string> Boxes = new List<string>();
+            public readonly Queue<string> Files = new Queue<string>();
+            readonly System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 };
+
+            public Dialogs()
+            {
+                timer.Tick += (s, e) =>
+                {
+                    foreach (Form f in new ArrayList(Application.OpenForms))
+                    {
+                        string type = f.GetType().FullName;
+                        if (type.EndsWith("MessageBoxForm"))
+                        {
+                            Boxes.Add(f.Text + " | " + f.GetType().GetField("msgbox_text", Any).GetValue(f));
+                            f.Close();
+                        }
+                        else if (type.EndsWith("DialogForm") && Files.Count > 0 && f.GetType().GetField("owner", Any).GetValue(f) is FileDialog d)
+                        {
+                            ((Control)typeof(FileDialog).GetField("fileNameComboBox", Any).GetValue(d)).Text = Files.Dequeue();
+                            ((Button)typeof(FileDialog).GetField("openSaveButton", Any).GetValue(d)).PerformClick();
+                        }
+                    }
+                };
+                timer.Start();
+            }
+
+            public void Dispose() => timer.Dispose();
+        }
+
+        static T Find<T>(Control root, Func<T, bool> match) where T : Control =>
+            root.Controls.Cast<Control>().SelectMany(c => new[] { c as T, Find(c, match) }).FirstOrDefault(c => c != null && match(c));
+
+        static T Private<T>(object o, string name) => (T)o.GetType().GetField(name, Any).GetValue(o);
+
+        static void Call(object o, string handler) =>
+            o.GetType().GetMethod(handler, Any).Invoke(o, new object[] { null, EventArgs.Empty });
+
+        static string Log(MainForm form) => form.richTextBoxLog.Text;
+
+        /// <summary>One GNSS epoch as UniversalGnss hands it on: GST first, then a fixed GGA.</summary>
+        static async Task Epoch(NmeaDataProcessor nmea, string time)
+        {
+            await nmea.ParseNmeaSentence($"$GNGST,{time},0.010,0.010,0.010,0.0,0.010,0.010,0.020*00");
+            await nmea.ParseNmeaSentence($"$GNGGA,{time},4500.0000,N,03900.0000,E,4,20,0.6,100.000,M,0.0,M,,*00");
+        }
+
+        [Fact]
+        public async Task ChosenCoordinateSystemGivesTheLocalCoordinatesTheStationWindowShows()
+        {
+            File.WriteAllText(Path.Combine(TestEnv.AppData, "Coord_Systems", "misc_tm39.proj4"), Tmerc);
+            var form = TestEnv.NewMainForm();
+            try
+            {
+                Assert.False(form.filesSC_ComboBox.Visible);
+                form.GNSS_rb.Checked = true;
+                Assert.True(form.filesSC_ComboBox.Visible && form.button1.Visible);
+                form.filesSC_ComboBox.SelectedItem = "misc_tm39.proj4";
+                Assert.Equal(Tmerc, form.ProjString);
+
+                form.TS_check.Checked = true;            // TS mode shows the instrument icon
+                Call(form, "PictureBox1_Click");
+                var station = form.stationform;
+                Assert.True(station.Visible);
+                Find<CheckBox>(station, c => c.Text == "Станция по ГНСС").Checked = true;
+                form.GNSS_rb.Checked = true;
+
+                var nmea = new NmeaDataProcessor();
+                await Epoch(nmea, "120000.00");
+                var gnssGrid = station.Controls.OfType<DataGridView>().ElementAt(1);
+                Assert.True(TestEnv.WaitFor(() => gnssGrid.Rows.Count == 1));
+                var cells = gnssGrid.Rows[0].Cells.Cast<DataGridViewCell>().Select(c => (double)c.Value).ToArray();
+                Assert.Contains(cells.Take(2), v => Math.Abs(v - 500000) < 0.01);
+                Assert.Contains(cells.Take(2), v => Math.Abs(v - 4984944.38) < 0.01);
+
+                // Total-station side: instrument height and station coordinates from a TS reply.
+                form.TS_check.Checked = true;
+                var ts = new TSData(true) { InstrumentHeight = 1.55, StationX = 10, StationY = 20, StationZ = 30 };
+                await form.survey.ProcessTSAsync(ts);
+                Assert.Equal("1.55", station.TextBox2.Text);
+                var stationGrid = station.Controls.OfType<DataGridView>().First();
+                Assert.True(TestEnv.WaitFor(() => stationGrid.Rows.Count == 1));
+                Assert.Equal(30.0, (double)stationGrid.Rows[0].Cells[2].Value);
+            }
+            finally { TestEnv.Close(form); }
+        }
+
+        [Fact]
+        public void TransformationWindowFitsControlPointsAndSavesAProj4TheListPicksUp()
+        {
+            var form = TestEnv.NewMainForm();
+            var dialogs = new Dialogs();
+            try
+            {
+                form.GNSS_rb.Checked = true;
+                form.button1.PerformClick();
+                var ct = Application.OpenForms.OfType<CoordinateTransformation>().Single();
+
+                // One point typed in, then a GNSS log (as Survey writes it) imported over it.
+                Private<TextBox>(ct, "_txtName").Text = "P0";
+                Private<TextBox>(ct, "_txtLatitude").Text = "45.0";
+                Private<TextBox>(ct, "_txtLongitude").Text = "41.0";
+                foreach (var n in new[] { "_txtAltitude", "_txtLocalX", "_txtLocalY", "_txtLocalZ" })
+                    Private<TextBox>(ct, n).Text = "1";
+                Find<Button>(ct, b => b.Text == "Добавить точку").PerformClick();
+                var grid = Private<DataGridView>(ct, "_dataGridViewPoints");
+                Assert.Equal(1, grid.Rows.Cast<DataGridViewRow>().Count(r => !r.IsNewRow));
+
+                string log = Path.Combine(TestEnv.AppData, "logs", "misc_ct.log");
+                Directory.CreateDirectory(Path.GetDirectoryName(log));
+                var lines = new[] { (45.00, 41.00, 100.0), (45.01, 41.00, 105.0), (45.00, 41.02, 110.0), (45.01, 41.02, 120.0), (45.005, 41.01, 108.0) }
+                    .Select((p, i) => FormattableString.Invariant(
+                        $"GNSS,{i + 1},{1000 + (p.Item1 - 45) * 111000 + i * 0.01},{2000 + (p.Item2 - 41) * 78000},{p.Item3 - 20 + i * 0.01},{p.Item1},{p.Item2},{p.Item3},c,a{i + 1},0"));
+                File.WriteAllLines(log, lines);
+                dialogs.Files.Enqueue(log);
+                Find<Button>(ct, b => b.Text.StartsWith("Импорт")).PerformClick();
+                Assert.Equal(5, grid.Rows.Cast<DataGridViewRow>().Count(r => !r.IsNewRow));
+
+                // Adding a point overwrote the base CRS in the text box with a notice; typed back.
+                Private<TextBox>(ct, "_txtProjString").Text = Tmerc;
+                Find<Button>(ct, b => b.Text.StartsWith("Рассчитать")).PerformClick();
+                Assert.Contains(dialogs.Boxes, b => b.StartsWith("Результат"));
+                string proj = Private<TextBox>(ct, "_txtProjString").Text;
+                Assert.Contains("+xoff=", proj);
+
+                string saved = Path.Combine(TestEnv.AppData, "Coord_Systems", "misc_fit.proj4");
+                dialogs.Files.Enqueue(saved);
+                Find<Button>(ct, b => b.Text.StartsWith("Сохранить")).PerformClick();
+                Assert.Equal(proj, File.ReadAllText(saved));
+                ct.Close();
+            }
+            finally { dialogs.Dispose(); TestEnv.Close(form); }
+
+            var next = TestEnv.NewMainForm();
+            try { Assert.Contains("misc_fit.proj4", next.filesSC_ComboBox.Items.Cast<string>()); }
+            finally { TestEnv.Close(next); }
+        }
+    }
+}
