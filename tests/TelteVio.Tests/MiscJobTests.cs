@@ -64,6 +64,14 @@ namespace TelteVio.Tests
 
         static T Private<T>(object o, string name) => (T)o.GetType().GetField(name, Any).GetValue(o);
 
+        /// <summary>Brings the control's tab to the front, as a person does before clicking it.</summary>
+        static void Show(Control c)
+        {
+            for (var p = c.Parent; p != null; p = p.Parent)
+                if (p is TabPage page) ((TabControl)page.Parent).SelectedTab = page;
+            TestEnv.Pump(50);
+        }
+
         static void Call(object o, string handler) =>
             o.GetType().GetMethod(handler, Any).Invoke(o, new object[] { null, EventArgs.Empty });
 
@@ -124,6 +132,7 @@ namespace TelteVio.Tests
             try
             {
                 form.GNSS_rb.Checked = true;
+                Show(form.button1);
                 form.button1.PerformClick();
                 var ct = Application.OpenForms.OfType<CoordinateTransformation>().Single();
 
@@ -165,6 +174,156 @@ namespace TelteVio.Tests
             var next = TestEnv.NewMainForm();
             try { Assert.Contains("misc_fit.proj4", next.filesSC_ComboBox.Items.Cast<string>()); }
             finally { TestEnv.Close(next); }
+        }
+            [Fact]
+        public void VoiceOnTheDictationBoxRunsTheCommandsAfterTheWakeWord()
+        {
+            var form = TestEnv.NewMainForm();
+            var stdout = Console.Out;
+            var spoken = new StringWriter();
+            try
+            {
+                form.GNSS_rb.Checked = true;         // Office off: phrases are commands
+                Show(form.Button3);
+                form.Button3.PerformClick();
+                Assert.True(form.voice.IsRunning);
+                Console.SetOut(spoken);
+
+                form.TextBox30.Text = "Вера номер 12";
+                Assert.True(TestEnv.WaitFor(() => form.TextBox13.Text == "12"));
+                Assert.Equal("", form.TextBox30.Text);
+                form.TextBox30.Text = "номер 13";    // no wake word: nothing happens
+                TestEnv.Pump(900);
+                form.TextBox30.Text = "vera height 1.8";
+                Assert.True(TestEnv.WaitFor(() => form.TextBox14.Text == "1.8"));
+                Assert.Equal("12", form.TextBox13.Text);
+                Assert.Equal(new[] { "12", "1.8" }, spoken.ToString().Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries).Select(l => l.Trim()).Where(l => l == "12" || l == "13" || l == "1.8"));
+
+                form.Button3.PerformClick();
+                Assert.False(form.voice.IsRunning);
+            }
+            finally { Console.SetOut(stdout); TestEnv.Close(form); }
+        }
+
+        [Fact]
+        public void HelpShowsTheLicenceExpiryAndReportsAMissingPdf()
+        {
+            using (var key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\TelteVio\License"))
+                key.SetValue("ExpiryDate", "2031-05-06");
+            var form = TestEnv.NewMainForm();
+            var dialogs = new Dialogs();
+            try
+            {
+                Show(form.Button40);
+                form.Button40.PerformClick();
+                var help = Application.OpenForms.OfType<Help>().Single();
+                Assert.Equal("2031-05-06", Private<Label>(help, "label3").Text);
+                Private<Button>(help, "button1").PerformClick();
+                Assert.Contains(dialogs.Boxes, b => b.StartsWith("Ошибка | Файл справки не найден") && b.Contains("Голосовое_управление.pdf"));
+                help.Close();
+            }
+            finally
+            {
+                dialogs.Dispose();
+                TestEnv.Close(form);
+                Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(@"Software\TelteVio\License");
+            }
+        }
+
+        /// <summary>Serves one HTTP response with the given body on 127.0.0.1; returns the URL.</summary>
+        static string ServeOnce(string body)
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            Task.Run(() =>
+            {
+                using (var client = listener.AcceptTcpClient())
+                using (var stream = client.GetStream())
+                {
+                    var buffer = new byte[4096];
+                    stream.Read(buffer, 0, buffer.Length);
+                    byte[] content = Encoding.UTF8.GetBytes(body);
+                    byte[] head = Encoding.ASCII.GetBytes($"HTTP/1.1 200 OK\r\nContent-Type: text/xml\r\nContent-Length: {content.Length}\r\nConnection: close\r\n\r\n");
+                    stream.Write(head, 0, head.Length);
+                    stream.Write(content, 0, content.Length);
+                }
+                listener.Stop();
+            });
+            return $"http://127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}/updates/update.xml";
+        }
+
+        [Fact]
+        public void UpdateButtonReadsTheXmlAndFindsNoNewerVersion()
+        {
+            var form = TestEnv.NewMainForm();
+            var dialogs = new Dialogs();
+            try
+            {
+                var field = typeof(MainForm).GetField("_updateManager", Any);
+                Assert.NotNull(field.GetValue(form));   // created at start
+                string xml = $"<item><version>{AppInfo.Version}</version><url>http://127.0.0.1:1/setup.exe</url><args></args></item>";
+                field.SetValue(form, new UpdateManager(ServeOnce(xml), new Version(AppInfo.Version)));
+                Show(form.button94);
+                form.button94.PerformClick();
+                Assert.True(TestEnv.WaitFor(() => dialogs.Boxes.Count > 0 && form.button94.Enabled));
+                Assert.Equal(new[] { "Проверка обновлений | У вас установлена последняя версия программы." }, dialogs.Boxes);
+                Assert.EndsWith("Готово", Log(form).Trim());
+            }
+            finally { dialogs.Dispose(); TestEnv.Close(form); }
+        }
+
+        [Fact]
+        public void SettingsTabParsecWithoutAutoHotkeyUnchecksAndTheStatusItemsOpenTheirWindows()
+        {
+            var form = TestEnv.NewMainForm();
+            try
+            {
+                form.Parsec_chb.Checked = true;
+                Assert.False(form.Parsec_chb.Checked);
+                Assert.Contains("Режим Parsec для AutoCAD выключен", Log(form));
+
+                Call(form, "label19_Click");
+                Assert.Single(Application.OpenForms.OfType<Qualit>());
+                Call(form, "label12_Click");
+                Assert.Single(Application.OpenForms.OfType<Prism>());
+                foreach (var f in Application.OpenForms.Cast<Form>().Where(f => f is Qualit || f is Prism).ToList()) f.Close();
+            }
+            finally { TestEnv.Close(form); }
+        }
+
+        // ---- Rules the jobs rest on ----
+
+        [Fact]
+        public void UpdateXmlThatDoesNotParseOrIsNewerIsReportedAndRunsNoInstaller()
+        {
+            var form = TestEnv.NewMainForm();
+            var dialogs = new Dialogs();
+            try
+            {
+                foreach (var xml in new[] { "<item><version>3.0", "<item><version>x.y</version><url>u</url></item>", "<item><version>99.0.0.0</version><url>http://127.0.0.1:1/setup.exe</url></item>" })
+                {
+                    var task = new UpdateManager(ServeOnce(xml), new Version(AppInfo.Version)).CheckForUpdatesAsync();
+                    Assert.True(TestEnv.WaitFor(() => task.IsCompleted, 10000));
+                }
+                Assert.Equal(new[] { "Ошибка обновления", "Ошибка обновления", "Доступно обновление" }, dialogs.Boxes.Select(b => b.Split('|')[0].Trim()));
+                Assert.False(File.Exists(Path.Combine(Path.GetTempPath(), "TelteVio_Update.exe")));
+            }
+            finally { dialogs.Dispose(); TestEnv.Close(form); }
+        }
+
+        [Fact]
+        public void CrsTextThatDoesNotParseLeavesTheWgs84Position()
+        {
+            var form = TestEnv.NewMainForm();
+            try
+            {
+                var nmea = new NmeaDataProcessor();
+                var local = nmea.TransformCoordinates(45, 39, 100, Tmerc);
+                Assert.Equal(500000, local.Item1, 2);
+                Assert.Equal(Tuple.Create(39.0, 45.0, 100.0), nmea.TransformCoordinates(45, 39, 100, "+proj=nonsense +foo"));
+                Assert.Equal(Tuple.Create(39.0, 45.0, 100.0), nmea.TransformCoordinates(45, 39, 100, "not a crs"));
+            }
+            finally { TestEnv.Close(form); }
         }
     }
 }
