@@ -208,8 +208,10 @@ namespace TelteVio.Tests
         [Fact]
         public void HelpShowsTheLicenceExpiryAndReportsAMissingPdf()
         {
-            using (var key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\TelteVio\License"))
-                key.SetValue("ExpiryDate", "2031-05-06");
+            // Mono keeps HKCU under the home it started with, so the value already there is put back.
+            var key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\TelteVio\License");
+            object before = key.GetValue("ExpiryDate");
+            key.SetValue("ExpiryDate", "2031-05-06");
             var form = TestEnv.NewMainForm();
             var dialogs = new Dialogs();
             try
@@ -226,7 +228,8 @@ namespace TelteVio.Tests
             {
                 dialogs.Dispose();
                 TestEnv.Close(form);
-                Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(@"Software\TelteVio\License");
+                if (before != null) key.SetValue("ExpiryDate", before); else key.DeleteValue("ExpiryDate", false);
+                key.Dispose();
             }
         }
 
