@@ -10,7 +10,7 @@ namespace TelteVio.AutoCAD
     /// </summary>
     public class AutoCADQueue : IDisposable
     {
-        private readonly BlockingCollection<IAutoCADCommand> _commandQueue;
+        private readonly BlockingCollection<(IAutoCADCommand command, TaskCompletionSource<bool> done)> _commandQueue;
         private Thread _workerThread;
         private CancellationTokenSource _cts;
         private readonly acad _acadInstance;
@@ -27,7 +27,7 @@ namespace TelteVio.AutoCAD
             _acadInstance = acadInstance ?? throw new ArgumentNullException(nameof(acadInstance));
             // Bounded to 100 commands; with TryAdd using a zero timeout, adds beyond that are
             // dropped instead of blocking.
-            _commandQueue = new BlockingCollection<IAutoCADCommand>(100);
+            _commandQueue = new BlockingCollection<(IAutoCADCommand, TaskCompletionSource<bool>)>(100);
             _cts = new CancellationTokenSource();
         }
 
@@ -69,8 +69,8 @@ namespace TelteVio.AutoCAD
         }
 
         /// <summary>
-        /// Completes immediately in every case, including when the queue is stopped or full and the
-        /// command is discarded; it does not wait for execution.
+        /// Completes when the worker has run the command (also when Execute threw; the error goes
+        /// to OnCommandError). A stopped or full queue discards the command and completes at once.
         /// </summary>
         public Task EnqueueCommandAsync(IAutoCADCommand command)
         {
@@ -81,10 +81,11 @@ namespace TelteVio.AutoCAD
 
             try
             {
-                if (_commandQueue.TryAdd(command, 0))
+                var done = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
+                if (_commandQueue.TryAdd((command, done), 0))
                 {
                     OnQueueChanged?.Invoke(_commandQueue.Count);
-                    return Task.CompletedTask;
+                    return done.Task;
                 }
 
                 return Task.CompletedTask;
@@ -100,12 +101,11 @@ namespace TelteVio.AutoCAD
             try
             {
                 int clearedCount = 0;
-                IAutoCADCommand command;
-
                 // Only removes commands still waiting; one already taken by the worker keeps
-                // running.
-                while (_commandQueue.TryTake(out command))
+                // running. A removed command counts as done for whoever awaits it.
+                while (_commandQueue.TryTake(out var item))
                 {
+                    item.done.TrySetResult(false);
                     clearedCount++;
                 }
 
@@ -128,7 +128,7 @@ namespace TelteVio.AutoCAD
                 try
                 {
                     // Обрабатываем команды из очереди
-                    foreach (var command in _commandQueue.GetConsumingEnumerable(_cts.Token))
+                    foreach (var (command, done) in _commandQueue.GetConsumingEnumerable(_cts.Token))
                     {
                         try
                         {
@@ -149,6 +149,7 @@ namespace TelteVio.AutoCAD
                             // the next command.
                             OnCommandError?.Invoke(ex);
                         }
+                        done.TrySetResult(true);
                     }
                 }
                 catch (OperationCanceledException)
