@@ -175,9 +175,7 @@ namespace TelteVio
                 double Y_ = Math.Round(y, 3);
                 double H_ = Math.Round(h, 3);
 
-                // There is no comma between Altitude_geoid and Code, so those two values share one
-                // field in the log line.
-                string Log = $"GNSS,{Name_},{X_:F3},{Y_:F3},{H_:F3},{Latitude},{Longitude},{altitude_},{Altitude_geoid}{mainForm.Code},{mainForm.Atribute},{dist}";
+                string Log = $"GNSS,{Name_},{X_:F3},{Y_:F3},{H_:F3},{Latitude},{Longitude},{altitude_},{Altitude_geoid},{mainForm.Code},{mainForm.Atribute},{dist}";
 
                 Logger.AddToDailyLog(Log, LOGfolderPath);
                 save_point(x, y, h);

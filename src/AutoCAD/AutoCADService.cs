@@ -482,7 +482,8 @@ namespace TelteVio.AutoCAD
      object polylineRef = null, object polyline3DRef = null, object mlineRef = null)
         {
             // The callback fills this source. If the command never calls it, the final await waits
-            // forever, because no timeout is applied here. UpdatedCode is never set by this path.
+            // forever, because no timeout is applied here. UpdatedCode is the code the command got,
+            // so a closing code (LC) tells the caller that the line has ended.
             var tcs = new TaskCompletionSource<SavePointResult>();
 
             Action<object, object, object> callback = (polyline, polyline3d, mline) =>
@@ -491,6 +492,7 @@ namespace TelteVio.AutoCAD
                 // not throw.
                 tcs.TrySetResult(new SavePointResult
                 {
+                    UpdatedCode = code,
                     CreatedPolylineRef = polyline,
                     CreatedPolyline3DRef = polyline3d,
                     CreatedMlineRef = mline

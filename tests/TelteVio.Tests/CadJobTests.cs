@@ -1,0 +1,147 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Autodesk.AutoCAD.Interop.Common;
+using Xunit;
+
+namespace TelteVio.Tests
+{
+    /// <summary>
+    /// The CAD jobs, run from MainForm against the AutoCAD stand-in: entities are read from its
+    /// model space, command strings from the "[AutoCAD] ..." lines it prints.
+    /// </summary>
+    public class CadJobTests : IDisposable
+    {
+        readonly StringWriter output = new StringWriter();
+        readonly TextWriter stdout = Console.Out;
+        readonly MainForm form;
+
+        public CadJobTests()
+        {
+            Console.SetOut(TextWriter.Synchronized(output));
+            // No sound card here: Mono's SoundPlayer then holds a pool thread for each sound and the
+            // survey stalls after a few points. ALSA's null device takes the sounds instead.
+            string alsa = Path.Combine(TestEnv.Root, "asound.conf");
+            File.WriteAllText(alsa, "pcm.!default { type null }\n");
+            Environment.SetEnvironmentVariable("ALSA_CONFIG_PATH", alsa);
+            // The code library is read from %APPDATA%/TelteVio/Topolib (Survey.folderPath).
+            string lib = Path.Combine(TestEnv.AppData, "Topolib");
+            Directory.CreateDirectory(lib);
+            var src = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+            while (!Directory.Exists(Path.Combine(src.FullName, "src", "Topolib"))) src = src.Parent;
+            foreach (var f in new[] { "block.txt", "line.txt" })
+                File.Copy(Path.Combine(src.FullName, "src", "Topolib", f), Path.Combine(lib, f), true);
+            form = TestEnv.NewMainForm();
+        }
+
+        public void Dispose()
+        {
+            if (!form.IsDisposed) TestEnv.Close(form);
+            Console.SetOut(stdout);
+        }
+
+        string Out => output.ToString();
+        List<AcadEntity> Entities => ((IEnumerable<object>)Enumerable.Cast<object>(form.acadInstance.AcadApp.ActiveDocument.ModelSpace)).Cast<AcadEntity>().ToList();
+        List<AcadEntity> Of(string name) => Entities.Where(e => e.ObjectName == name).ToList();
+
+        // A button is clicked as the user does: its tab pages brought to the front first.
+        void Click(Control c)
+        {
+            for (var p = c; p.Parent != null; p = p.Parent)
+                if (p is TabPage page) ((TabControl)page.Parent).SelectedTab = page;
+            TestEnv.Pump(30);
+            ((Button)c).PerformClick();
+        }
+
+        void Connect()
+        {
+            Click(form.button4);
+            Assert.True(TestEnv.WaitFor(() => form.acadInstance.IsConnected && form.richTextBoxLog.Text.Contains("CAD подключен")));
+        }
+
+        void Gnss(double x, double y, double z, int epochs = 1)
+        {
+            for (int i = 0; i < epochs; i++)
+            {
+                var t = form.survey.ProcessGNSSAsync(new GpsData { Quality = 4, LocalX = x, LocalY = y, LocalZ = z, Latitude = 55.5, Longitude = 37.25, Altitude = 160, Altitude_geoid = 14.5, Dist = 0 });
+                Assert.True(TestEnv.WaitFor(() => t.IsCompleted));
+            }
+        }
+
+        void Ts(double hzRad, double vRad, double dist)
+        {
+            var t = form.survey.ProcessTSAsync(new TSData(true) { HorizontalAngle = hzRad, VerticalAngle = vRad, Distance = dist });
+            Assert.True(TestEnv.WaitFor(() => t.IsCompleted));
+        }
+
+        // save_point ends by clearing Code, so the next shot's code is not wiped by this one.
+        bool Recorded(int n) => TestEnv.WaitFor(() => Of("AcDbPoint").Count == n && form.Code == "");
+
+        [Fact]
+        public void Button4ConnectsToTheStandInAndLoadsTheSymbolLibrary()
+        {
+            Assert.Equal("AutoCAD.Application", form.ComboBox1.Text);
+            Connect();
+            Assert.Contains("(command \"_.INSERT\" \"" + Path.Combine(TestEnv.AppData, "Topolib", "topolib.dwg"), Out);
+            Assert.Equal(6, (int)form.acadInstance.AcadApp.ActiveDocument.GetVariable("INSUNITS"));
+        }
+
+        [Fact]
+        public void Button6RecordsAGnssPointWithLabelsAndTheDailyLogLine()
+        {
+            Connect();
+            form.GNSS_rb.Checked = true;
+            form.TextBox13.Text = "7";
+            Click(form.Button6);
+            Gnss(100, 200, 51.8, 3);          // three epochs are averaged (Qualit)
+            Assert.True(Recorded(1));
+            TestEnv.WaitFor(() => Of("AcDbText").Count == 3);
+            var p = (AcadPoint)Of("AcDbPoint")[0];
+            Assert.Equal(new[] { 100, 200, 51.8 - form.GetTextBox14Value() }.Select(v => Math.Round(v, 6)), ((double[])p.Coordinates).Select(v => Math.Round(v, 6)));
+            Assert.Equal(new[] { "rc_Number", "rc_Code", "rc_Height" }, Of("AcDbText").Select(e => e.Layer));
+            Assert.Equal("7", ((AcadText)Of("AcDbText")[0]).TextString);
+            Assert.Equal("8", form.TextBox13.Text);
+            // A code shot (page 1): the CoordinateTransformation import takes the name from column 9.
+            form.button43.Text = "rp7";
+            Click(form.button43);
+            Gnss(100, 200, 51.8, 3);
+            Assert.True(Recorded(2));
+            string log = File.ReadAllLines(Path.Combine(TestEnv.AppData, "logs", DateTime.Now.ToString("yyyy-MM-dd") + ".log")).Last();
+            Assert.Equal($"GNSS,8,100.000,200.000,{51.8 - form.GetTextBox14Value():F3},55.5,37.25,{160 - form.GetTextBox14Value()},14.5,rp7,,0", log);
+            Assert.Equal("rp7", log.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries)[9]);
+        }
+
+        [Fact]
+        public void CodeButtonsDrawBlockLineAndMultilineAndLcEndsTheLine()
+        {
+            Connect();
+            form.TS_check.Checked = true;
+            form.checkBox3.Checked = true;   // code library
+            void Shot(Button b, string code, TextBox atr, string a, double hz)
+            {
+                b.Text = code; atr.Text = a;
+                int n = Of("AcDbPoint").Count;
+                Click(b);
+                Ts(hz, -Math.PI / 2, 10);
+                Assert.True(Recorded(n + 1), code + " " + a);
+                Assert.Equal("", form.Code);
+            }
+            Shot(form.button43, "tree", form.textBox28, "", 0);                // page 1
+            Shot(form.button59, "line", form.textBox41, "new fence", 0.5);     // page 2
+            Shot(form.button60, "line", form.textBox42, "", 1.0);              // page 3
+            Shot(form.button57, "line", form.textBox39, "closed", 1.5);        // page 4
+            Shot(form.button77, "line", form.textBox59, "", 2.0);              // page 5: a new line
+            Shot(form.Button9, "line", form.TextBox1, "new road", 2.5);        // page 6
+            Assert.Equal("tree_дерево", ((AcadBlockReference)Of("AcDbBlockReference").Single()).Name);
+            var lines = Of("AcDbPolyline").Cast<AcadLWPolyline>().ToList();
+            Assert.Equal(2, lines.Count);
+            Assert.Equal("fence_забор", lines[0].Layer);
+            Assert.True(lines[0].Closed);
+            Assert.Equal(2 * 4, ((double[])lines[0].Coordinates).Length);   // new, add, close: 3 shots + the start twice
+            Assert.Equal("road_дорога", Of("AcDbMline").Single().Layer);
+            Assert.Contains("TS,", File.ReadAllText(Path.Combine(TestEnv.AppData, "logs", DateTime.Now.ToString("yyyy-MM-dd") + ".log")));
+        }
+    }
+}
