@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using Autodesk.AutoCAD.Interop;
 using Autodesk.AutoCAD.Interop.Common;
 using Xunit;
 
@@ -43,7 +44,9 @@ namespace TelteVio.Tests
         }
 
         string Out => output.ToString();
-        List<AcadEntity> Entities => ((IEnumerable<object>)Enumerable.Cast<object>(form.acadInstance.AcadApp.ActiveDocument.ModelSpace)).Cast<AcadEntity>().ToList();
+        // Read without `dynamic`: Mono's runtime binder is not safe to use beside the queue's worker.
+        AcadApplication App => (AcadApplication)(object)form.acadInstance.AcadApp;
+        List<AcadEntity> Entities => App.ActiveDocument.ModelSpace.Cast<AcadEntity>().ToList();
         List<AcadEntity> Of(string name) => Entities.Where(e => e.ObjectName == name).ToList();
 
         // A button is clicked as the user does: its tab pages brought to the front first.
@@ -77,7 +80,7 @@ namespace TelteVio.Tests
         }
 
         // save_point ends by clearing Code, so the next shot's code is not wiped by this one.
-        bool Recorded(int n) => TestEnv.WaitFor(() => Of("AcDbPoint").Count == n && form.Code == "");
+        bool Recorded(int n) => TestEnv.WaitFor(() => form.richTextBoxLog.Text.Split('\n').Count(l => l.Contains(" записана: ")) == n && form.Code == "");
 
         [Fact]
         public void Button4ConnectsToTheStandInAndLoadsTheSymbolLibrary()
@@ -85,7 +88,7 @@ namespace TelteVio.Tests
             Assert.Equal("AutoCAD.Application", form.ComboBox1.Text);
             Connect();
             Assert.Contains("(command \"_.INSERT\" \"" + Path.Combine(TestEnv.AppData, "Topolib", "topolib.dwg"), Out);
-            Assert.Equal(6, (int)form.acadInstance.AcadApp.ActiveDocument.GetVariable("INSUNITS"));
+            Assert.Equal(6, (short)(object)App.ActiveDocument.GetVariable("INSUNITS"));
         }
 
         [Fact]
@@ -99,7 +102,7 @@ namespace TelteVio.Tests
             Assert.True(Recorded(1));
             TestEnv.WaitFor(() => Of("AcDbText").Count == 3);
             var p = (AcadPoint)Of("AcDbPoint")[0];
-            Assert.Equal(new[] { 100, 200, 51.8 - form.GetTextBox14Value() }.Select(v => Math.Round(v, 6)), ((double[])p.Coordinates).Select(v => Math.Round(v, 6)));
+            Assert.Equal(new[] { 100, 200, 51.8 - form.GetTextBox14Value() }.Select(v => Math.Round(v, 6)), ((double[])(object)p.Coordinates).Select(v => Math.Round(v, 6)));
             Assert.Equal(new[] { "rc_Number", "rc_Code", "rc_Height" }, Of("AcDbText").Select(e => e.Layer));
             Assert.Equal("7", ((AcadText)Of("AcDbText")[0]).TextString);
             Assert.Equal("8", form.TextBox13.Text);
@@ -139,9 +142,70 @@ namespace TelteVio.Tests
             Assert.Equal(2, lines.Count);
             Assert.Equal("fence_забор", lines[0].Layer);
             Assert.True(lines[0].Closed);
-            Assert.Equal(2 * 4, ((double[])lines[0].Coordinates).Length);   // new, add, close: 3 shots + the start twice
+            Assert.Equal(2 * 4, ((double[])(object)lines[0].Coordinates).Length);   // new, add, close: 3 shots + the start twice
             Assert.Equal("road_дорога", Of("AcDbMline").Single().Layer);
             Assert.Contains("TS,", File.ReadAllText(Path.Combine(TestEnv.AppData, "logs", DateTime.Now.ToString("yyyy-MM-dd") + ".log")));
+        }
+        [Fact]
+        public void Button93SurveysByDistanceUntilButton21()
+        {
+            Connect();
+            form.GNSS_rb.Checked = true;
+            form.survey.autosurv_dist = 5;
+            Click(form.button93);
+            Gnss(10, 0, 50, 3);
+            Assert.True(Recorded(1));
+            Gnss(12, 0, 50, 3);                // 2 m from the last point: not recorded
+            Gnss(16, 0, 50, 3);
+            Assert.True(Recorded(2));
+            Click(form.Button21);
+            Assert.True(TestEnv.WaitFor(() => !form.survey.autosurv_ison && !form.survey.SurvFlag));
+            Gnss(30, 0, 50, 3);
+            TestEnv.Pump(300);
+            Assert.Equal(new[] { 10.0, 16.0 }, Of("AcDbPoint").Select(e => ((double[])(object)((AcadPoint)e).Coordinates)[0]));
+        }
+
+        [Fact]
+        public void OfficeModeStartsTheInteractiveCommandOnTheCodesLayer()
+        {
+            Connect();
+            form.Office.Checked = true;
+            form.checkBox3.Checked = true;
+            foreach (var (code, atr) in new[] { ("tree", ""), ("line", "new fence"), ("line", "new road") })
+            {
+                form.button43.Text = code; form.textBox28.Text = atr;
+                Click(form.button43);
+                TestEnv.Pump(300);
+            }
+            Assert.Contains("SendCommand \"(command \"_.INSERT\" \"tree_дерево\"", Out);
+            Assert.Contains("SendCommand \"_pline \"", Out);
+            Assert.Contains("SendCommand \"_.mline \"", Out);
+            Assert.Equal("road_дорога", App.ActiveDocument.Layers.Item("road_дорога").Name);
+            Assert.Empty(Entities);             // the user draws; nothing is recorded
+        }
+
+        [Fact]
+        public void CadButtonsSendTheirCommands()
+        {
+            Connect();
+            var doc = App.ActiveDocument;
+            Click(form.Button24);                              // zoom in
+            Assert.True(TestEnv.WaitFor(() => (double)(object)doc.GetVariable("VIEWSIZE") < 9));
+            double size = (double)(object)doc.GetVariable("VIEWSIZE");
+            Click(form.Button23);
+            Assert.True(TestEnv.WaitFor(() => (double)(object)doc.GetVariable("VIEWSIZE") > size));
+            double y = ((double[])(object)doc.GetVariable("VIEWCTR"))[1];
+            Click(form.Button28);                              // pan up
+            Assert.True(TestEnv.WaitFor(() => ((double[])(object)doc.GetVariable("VIEWCTR"))[1] > y));
+            foreach (var b in new[] { form.Button32, form.Button29, form.Button31, form.button5, form.button7, form.Button30,
+                form.Button34, form.Button35, form.Button37, form.Button36, form.Button47, form.Button46, form.Button39,
+                form.Button33, form.button19, form.button27, form.button20, form.top_view, form.Button41, form.Button44, form.Button38, form.Button42 })
+                Click(b);
+            foreach (var cmd in new[] { "'_pan ", "_open ", "_qsave ", "_saveas ", "_UNDO 1 ", "_mredo 1 ", "'_OSNAP ", "\\n", "PICKAUTO 1 ", "PICKAUTO 0 ", "_-VIEW _TOP " })
+                Assert.True(TestEnv.WaitFor(() => Out.Contains("SendCommand \"" + cmd)), cmd);
+            Assert.True(TestEnv.WaitFor(() => Out.Contains("Documents.Add") && Out.Contains("[AutoCAD] Close ")));
+            Click(form.button18);
+            Assert.True(TestEnv.WaitFor(() => form.IsDisposed));
         }
     }
 }
