@@ -865,6 +865,10 @@ namespace TelteVio
                         var settingsForm = new DeviceConnectionForm(device, _deviceSettings);
                         if (settingsForm.ShowDialog() == DialogResult.OK)
                         {
+                            // Save closes with OK but leaves the device built from the placeholder
+                            // parameters: it is rebuilt under its id from the saved settings.
+                            _deviceManager.UnregisterDevice(device.DeviceId);
+                            await CreateDeviceFromSettings(_deviceSettings.First(s => s.DeviceId == device.DeviceId));
                             // Подключаем устройство с реальными параметрами
                             await _deviceManager.ConnectDeviceAsync(device.DeviceId);
                         }

@@ -35,6 +35,8 @@ namespace TelteVio
 
             _deviceManager.AnyDeviceStatusChanged += OnAnyDeviceStatusChanged;
             _deviceManager.AnyDeviceDataReceived += OnAnyDeviceDataReceived;
+            deviceList.DoubleClick += DeviceList_DoubleClick;
+            deviceList.KeyDown += DeviceList_KeyDown;
 
             FormClosing += MainForm_FormClosing;
             Deactivate += MainForm_Deactivate;
