@@ -152,7 +152,7 @@ public class NmeaDataProcessor
                 currentGpsData.Sats = int.TryParse(parts[7], out var sats) ? sats : 0;
 
                 if (double.TryParse(parts[2], out double lat) && double.TryParse(parts[4], out double lon) &&
-                    double.TryParse(parts[9], out double alt) && double.TryParse(parts[9], out double alt_geoid))
+                    double.TryParse(parts[9], out double alt) && double.TryParse(parts[11], out double alt_geoid))
                 {
                     // gnss_time drops the fractional seconds, e.g. "123519.00" becomes "123519".
                     // GGA_time keeps the full field and serves as the epoch key in
@@ -172,6 +172,7 @@ public class NmeaDataProcessor
                         currentGpsData.Latitude = lat;
                         currentGpsData.Longitude = lon;
                         currentGpsData.Altitude = alt;
+                        currentGpsData.Altitude_geoid = alt_geoid;
                         currentGpsData.Quality = quality;
                         currentGpsData.Sats = sats;
                         currentGpsData.GpsTime = DateTime.UtcNow;

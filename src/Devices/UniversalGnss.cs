@@ -362,7 +362,7 @@ namespace TelteVio.Devices
         // === GNSS ===
 
         /// <summary>
-        /// Отправляет команду установки антенной высоты, например "$set_INS_AntennaHeight,2.000*32".
+        /// Отправляет команду установки антенной высоты, например "$set_INS_AntennaHeight,2.000*56".
         /// </summary>
         /// <param name="height">Высота в метрах</param>
         public async Task SetAntennaHeight(double height)
@@ -372,7 +372,8 @@ namespace TelteVio.Devices
             // "2.000" where the separator is a dot.
             var commandWithoutChecksum = $"{commandBase},{height:F3}";
 
-            string checksum = CalculateChecksum(commandWithoutChecksum);
+            // NMEA checksum: the characters between '$' and '*'.
+            string checksum = CalculateChecksum(commandWithoutChecksum.Substring(1));
             await SendCommandAsync(commandWithoutChecksum  + "*" + checksum);
         }
 

@@ -194,5 +194,64 @@ namespace TelteVio.Tests
                 finally { TestEnv.Close(next); }
             }
         }
+
+        /// <summary>A link made as button8 makes it, then connected; the start-up queries run on.</summary>
+        static IDevice Connect(string type, params object[] link)
+        {
+            var device = DeviceManager.Instance.CreateDeviceAsync(ConnectionType.TcpIp, type, link).GetAwaiter().GetResult();
+            _ = DeviceManager.Instance.ConnectDeviceAsync(device.DeviceId);
+            Assert.True(TestEnv.WaitFor(() => device.IsConnected));
+            return device;
+        }
+
+        static string LogFile => Path.Combine(TestEnv.AppData, "logs", DateTime.Now.ToString("yyyy-MM-dd") + ".log");
+
+        [Fact]
+        public void GnssStreamReachesLabelsAndSurveyAndTakesLaserAndAntennaCommands()
+        {
+            Start();
+            // One main window per process in the program; the driver's parser is static and was
+            // bound to whichever window existed first in this test process.
+            typeof(UniversalGnss).GetField("_nmeaProcessor", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new NmeaDataProcessor());
+            form.GNSS_rb.Checked = true;
+            using (var rover = new Peer())
+            {
+                rover.Reply = (s, line) => { if (line.Contains("set_INS_AntennaHeight")) Peer.Send(s, "$setAntennaHeight,ok*00\r\n"); };
+                Connect("GNSS", "127.0.0.1", rover.Port);
+                int second = 10;
+                var epochs = new System.Threading.Timer(_ => rover.Send(
+                    $"$GPGGA,1235{second++}.00,5545.1234,N,03736.5678,E,4,12,0.8,150.123,M,14.5,M,1.0,0000*5B\r\n" +
+                    "$GPRMC,123519.00,A,5545.1234,N,03736.5678,E,0.0,0.0,141225,,,A*6C\r\n" +
+                    "$GPGST,123519.00,0.010,0.012,0.008,45.0,0.012,0.016,0.025*4F\r\n$SYDL,85*00\r\n" +
+                    "#SLANTSTATUSA,COM1,0;READY,1,2*00\r\n"), null, 0, 1000);
+                try
+                {
+                    form.surv("KOD", "");
+                    Assert.True(TestEnv.WaitFor(() => File.Exists(LogFile) && File.ReadAllText(LogFile).Contains("KOD"), 8000));
+                    Assert.Equal("FIX", form.lblStatus.Text);
+                    Assert.Equal("12", form.sat_label.Text);
+                    Assert.Equal("0.020", form.label19.Text);
+                    Assert.Equal("0.025", form.label20.Text);
+                    Assert.Equal("85", form.gnss_Bat.Text);
+                    Assert.Equal("READY", form.imu_label.Text);
+                    Assert.Equal(4, form.gps_solution);
+                    // Position, antenna height less the pole, then the geoid height.
+                    Assert.Contains("55.752056666", File.ReadAllText(LogFile));
+                    Assert.Contains(",14.5KOD,", File.ReadAllText(LogFile));
+                }
+                finally { epochs.Dispose(); }
+
+                form.laser_chek.Checked = true;
+                form.surv("KOD", "");
+                form.laser_chek.Checked = false;
+                Assert.True(TestEnv.WaitFor(() => rover.Got.Contains("\0\0\0$laser,1*74\r\n") && rover.Got.Contains("$laser,5*70") && rover.Got.Contains("$laser,2*77")));
+
+                form.TextBox14.Text = "2";
+                form.imu_pole_chek.Checked = true;
+                Click(Application.OpenForms.OfType<INS_AntennaHeight>().Single(), "Установить");
+                Assert.True(TestEnv.WaitFor(() => form.imuison));
+                Assert.Contains("$set_INS_AntennaHeight,2.000*56\r\n", rover.Got);
+            }
+        }
     }
 }
