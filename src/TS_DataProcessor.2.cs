@@ -8,6 +8,7 @@ namespace TelteVio
     public class TS_DataProcessor
     {
         private readonly MainForm mainForm;
+        private readonly Devices.UniversalTotalStation parent;
         private TS_protocol tsProtocol;
         private string currentProtocolType;
 
@@ -17,6 +18,7 @@ namespace TelteVio
 
         public TS_DataProcessor(Devices.UniversalTotalStation parent)
         {
+            this.parent = parent;
             mainForm = MainForm.CurrentInstance;
             if (mainForm == null)
             {
@@ -28,7 +30,7 @@ namespace TelteVio
         public void Initialize(string protocolType)
         {
             currentProtocolType = protocolType;
-            tsProtocol = new TS_protocol(protocolType, null, mainForm);
+            tsProtocol = new TS_protocol(protocolType, null, mainForm) { device = parent };
             Console.WriteLine($"✅ TS_DataProcessor инициализирован с протоколом: {protocolType}");
         }
 

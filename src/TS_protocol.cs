@@ -12,6 +12,7 @@ public class TS_protocol
     private string selectedProtocol;
     private TelteVio.Survey survey;
     public TelteVio.Serial_TS serialTs;
+    public TelteVio.Devices.UniversalTotalStation device;
     private TelteVio.MainForm mainForm;
     private TelteVio.NikonProtocol nikon = new TelteVio.NikonProtocol();
     /// <summary>
@@ -1242,7 +1243,7 @@ public class TS_protocol
                 // before the measurement start below is returned.
                 if (mode == "Трек")
                 {
-                    serialTs.SendMessage("track");
+                    SendMessage("track");
                 }
                 lastcommand = "C067"; //запуск измерения
                 break;
@@ -2972,7 +2973,7 @@ public class TS_protocol
                 {
                     if (station_command > 0)
                     {
-                        serialTs.SendMessage("set_station");
+                        SendMessage("set_station");
                     }
 
                 }
@@ -2987,7 +2988,7 @@ public class TS_protocol
         // would make the two sides acknowledge each other forever.
         if (response != "006") // Подтверждение получения данных
         {
-            serialTs.SendMessage("ok");
+            SendMessage("ok");
         }
 
         return data;
@@ -3041,7 +3042,7 @@ public class TS_protocol
                      // triggers the next "dist" request.
                      if (mainForm.coomand_dist == 1)
                      {
-                       serialTs.SendMessage("dist");
+                       SendMessage("dist");
                      }
                       
                   }
@@ -3054,7 +3055,7 @@ public class TS_protocol
 
         if (response != "006") // Подтверждение получения данных
         {
-            serialTs.SendMessage("ok");
+            SendMessage("ok");
         }
 
         return data;
@@ -3383,7 +3384,7 @@ public class TS_protocol
                 // repeated.
                 if (mainForm.coomand_dist == 1) // Пакет для нестабильной работы передается раз в неоределенное время, нужно запустить повторно
                 {
-                    serialTs.SendMessage("dist");
+                    SendMessage("dist");
                 }
             }
         }
@@ -3608,11 +3609,17 @@ public class TS_protocol
 
 
     /// <summary>
-    /// Forwards to the serial layer, which calls FormatCommand. It throws if no Serial_TS was
-    /// supplied.
+    /// Forwards to the serial layer or, for a protocol built for a device link, to that device;
+    /// both call FormatCommand. It throws if neither was supplied.
     /// </summary>
     public void SendMessage(string message, double[] parametr = null)
     {
+        if (serialTs == null && device != null)
+        {
+            // A protocol built for a device link answers on that link.
+            _ = device.SendCommandAsync(message, parametr);
+            return;
+        }
         if (serialTs == null)
         {
             throw new NullReferenceException("Serial_TS instance is not initialized.");

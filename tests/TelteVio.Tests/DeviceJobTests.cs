@@ -253,5 +253,39 @@ namespace TelteVio.Tests
                 Assert.Contains("$set_INS_AntennaHeight,2.000*56\r\n", rover.Got);
             }
         }
+
+        [Fact]
+        public void TotalStationWithChosenProtocolMeasuresAndStops()
+        {
+            Start();
+            form.TS_check.Checked = true;
+            using (var station = new Peer())
+            {
+                station.Reply = (s, line) =>
+                {
+                    if (line.StartsWith("C067")) Peer.Send(s, "?+00012345m0901530+1234530d+0000000+030123\r\n");
+                };
+                // As button8 does: the device built from placeholders, then the form's values.
+                var device = DeviceManager.Instance.CreateDeviceAsync(ConnectionType.TcpIp, "TotalStation", "192.168.1.1", 5000, "Leica GeoCom").GetAwaiter().GetResult();
+                var dialog = new DeviceConnectionForm(device, new List<DeviceSettings>());
+                dialog.Show();
+                SetLink(dialog, station.Port);
+                Find<ComboBox>(dialog, c => c.Name == "cmbProtocolType").SelectedItem = "Topcon 1";
+                Click(dialog, "Подкл.");
+                Assert.True(TestEnv.WaitFor(() => form.IsTacheometerAvailable));
+
+                form.surv("TS1", "");
+                TestEnv.WaitFor(() => File.Exists(LogFile) && File.ReadAllText(LogFile).Contains(",TS1,"));
+                Assert.Contains("📏 Измерение: D=12.345m", form.richTextBoxLog.Text);
+                Assert.Contains(",TS1,", File.ReadAllText(LogFile));
+                Assert.Equal(12.345, form.survey.ts_dist, 3);
+                // Each Topcon reply is acknowledged on the same link.
+                Assert.True(TestEnv.WaitFor(() => station.Got.Contains("\u0006006\u0003")));
+
+                form.TabControl1.SelectedTab = form.TabPage2; // Button21 is on the survey tab
+                form.Button21.PerformClick();
+                Assert.True(TestEnv.WaitFor(() => station.Got.Contains("\u0004\u0003\r\n")));
+            }
+        }
     }
 }
