@@ -66,30 +66,33 @@ namespace TelteVio
                 {
                     // 🔥 ДОБАВЛЯЕМ ДАННЫЕ В БУФЕР
                     dataBuffer.Append(rawData);
-                    // Only the first complete line is handled per call; further complete lines
-                    // stay buffered until the next incoming data.
+                    // Every complete line in the buffer is handled; a trailing partial line
+                    // stays buffered until more data arrives. The first valid measurement, or
+                    // else the last line's result, is returned.
                     string bufferContent = dataBuffer.ToString();
+                    TSData result = null;
 
-                    // 🔥 ИЩЕМ ПОЛНОЕ СООБЩЕНИЕ (заканчивается \r\n)
-                    int endMarkerIndex = bufferContent.IndexOf("\r\n", StringComparison.Ordinal);
-
-                    if (endMarkerIndex >= 0)
+                    // 🔥 ИЩЕМ ПОЛНЫЕ СООБЩЕНИЯ (заканчиваются \r\n)
+                    int endMarkerIndex;
+                    while ((endMarkerIndex = bufferContent.IndexOf("\r\n", StringComparison.Ordinal)) >= 0)
                     {
                         // 🔥 НАШЛИ ПОЛНОЕ СООБЩЕНИЕ
                         string completeLine = bufferContent.Substring(0, endMarkerIndex);
 
                         // 🔥 УДАЛЯЕМ ОБРАБОТАННУЮ ЧАСТЬ ИЗ БУФЕРА
                         dataBuffer.Remove(0, endMarkerIndex + 2); // +2 для \r\n
+                        bufferContent = dataBuffer.ToString();
 
                         // 🔥 ОБРАБАТЫВАЕМ ПОЛНОЕ СООБЩЕНИЕ
-                        return ProcessCompleteLine(completeLine);
+                        TSData lineData = ProcessCompleteLine(completeLine);
+                        if (result == null || !result.HasValidMeasurement) result = lineData;
                     }
-                    else
-                    {
-                        // 🔥 ЕЩЕ НЕТ ПОЛНОГО СООБЩЕНИЯ - ЖДЕМ БОЛЬШЕ ДАННЫХ
-                        Console.WriteLine($"⏳ Данные добавлены в буфер. Текущий буфер: {FormatForLog(bufferContent)}");
-                        return new TSData(false); // 🔥 НЕ ВАЛИДНЫЕ ДАННЫЕ - ЖДЕМ ПОЛНОГО СООБЩЕНИЯ
-                    }
+
+                    if (result != null) return result;
+
+                    // 🔥 ЕЩЕ НЕТ ПОЛНОГО СООБЩЕНИЯ - ЖДЕМ БОЛЬШЕ ДАННЫХ
+                    Console.WriteLine($"⏳ Данные добавлены в буфер. Текущий буфер: {FormatForLog(bufferContent)}");
+                    return new TSData(false); // 🔥 НЕ ВАЛИДНЫЕ ДАННЫЕ - ЖДЕМ ПОЛНОГО СООБЩЕНИЯ
                 }
             }
             catch (Exception ex)

@@ -287,5 +287,24 @@ namespace TelteVio.Tests
                 Assert.True(TestEnv.WaitFor(() => station.Got.Contains("\u0004\u0003\r\n")));
             }
         }
+
+        [Fact]
+        public void StationReplyChunkIsReadLineByLineAndADroppedLinkIsShown()
+        {
+            Start();
+            form.TS_check.Checked = true;
+            using (var station = new Peer())
+            {
+                // A reply that does not parse, then a measurement, in one chunk.
+                station.Reply = (s, line) => { if (line == "Ea") Peer.Send(s, "X\r\nEa00000,0,1.600,0,25.432,90.1530,45.3020\r\n"); };
+                Connect("TotalStation", "127.0.0.1", station.Port, "Sokkia/Topcon");
+                form.CurrentTacheometer.MeasureDistanceAsync();
+                TestEnv.WaitFor(() => form.richTextBoxLog.Text.Contains("D=25.432m"));
+                Assert.Contains("📏 Измерение: D=25.432m", form.richTextBoxLog.Text);
+
+                station.Drop();
+                Assert.True(TestEnv.WaitFor(() => !form.IsTacheometerAvailable && ListShows("Отключено")));
+            }
+        }
     }
 }
