@@ -91,7 +91,11 @@ namespace TelteVio.Tests
         MainForm Start()
         {
             System.Threading.SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
-            return form = TestEnv.NewMainForm();
+            form = TestEnv.NewMainForm();
+            // One main window per process in the program; the GNSS driver's parser is static and
+            // was bound to whichever window this test process made first.
+            typeof(UniversalGnss).GetField("_nmeaProcessor", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new NmeaDataProcessor());
+            return form;
         }
 
         public void Dispose()
@@ -210,9 +214,6 @@ namespace TelteVio.Tests
         public void GnssStreamReachesLabelsAndSurveyAndTakesLaserAndAntennaCommands()
         {
             Start();
-            // One main window per process in the program; the driver's parser is static and was
-            // bound to whichever window existed first in this test process.
-            typeof(UniversalGnss).GetField("_nmeaProcessor", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new NmeaDataProcessor());
             form.GNSS_rb.Checked = true;
             using (var rover = new Peer())
             {
@@ -304,6 +305,70 @@ namespace TelteVio.Tests
 
                 station.Drop();
                 Assert.True(TestEnv.WaitFor(() => !form.IsTacheometerAvailable && ListShows("Отключено")));
+            }
+        }
+
+        /// <summary>An RTCM 3 frame (message 1005, zero fields) with its CRC-24Q.</summary>
+        static byte[] Frame()
+        {
+            var f = new byte[3 + 19 + 3];
+            f[0] = 0xD3; f[2] = 19; f[3] = 0x3E; f[4] = 0xD0;
+            int crc = 0;
+            for (int i = 0; i < 22; i++)
+            {
+                crc ^= f[i] << 16;
+                for (int b = 0; b < 8; b++) { crc <<= 1; if ((crc & 0x1000000) != 0) crc ^= 0x1864CFB; }
+            }
+            f[22] = (byte)(crc >> 16); f[23] = (byte)(crc >> 8); f[24] = (byte)crc;
+            return f;
+        }
+
+        [Fact]
+        public void NtripMountPointsCorrectionsToReceiverAndGgaToCaster()
+        {
+            Start();
+            using (var caster = new Peer())
+            using (var rover = new Peer())
+            {
+                var frame = Frame();
+                System.Threading.Timer stream = null;
+                caster.Reply = (s, line) =>
+                {
+                    if (line.StartsWith("GET / "))
+                    {
+                        Peer.Send(s, "SOURCETABLE 200 OK\r\nSTR;MP1;Test;RTCM 3.2;1005(10);2;GPS;NET;RUS;55.7;37.6;1;0;sNTRIP;none;B;N;9600;\r\nENDSOURCETABLE\r\n");
+                        s.Close();
+                    }
+                    else if (line.StartsWith("GET /MP1 "))
+                    {
+                        Peer.Send(s, "ICY 200 OK\r\n\r\n");
+                        stream = new System.Threading.Timer(_ => Peer.Send(s, frame), null, 300, 200);
+                    }
+                };
+                // The receiver acknowledges each command (RTK holds corrections until then).
+                rover.Reply = (s, line) => { if (line.StartsWith("$")) Peer.Send(s, line.Split('*')[0] + ",ok\r\n"); };
+                Connect("GNSS", "127.0.0.1", rover.Port);
+
+                var rtk = DeviceManager.Instance.CreateDeviceAsync(ConnectionType.NTRIP, "RTK", "ntrip.example.com", 2101, "MP", "user", "pass").GetAwaiter().GetResult();
+                var dialog = new DeviceConnectionForm(rtk, new List<DeviceSettings>());
+                dialog.Show();
+                SetLink(dialog, caster.Port);
+                Find<TextBox>(dialog, t => t.Name == "txtUsername").Text = "u";
+                Find<TextBox>(dialog, t => t.Name == "txtPassword").Text = "p";
+                var mounts = Find<ComboBox>(dialog, c => c.Name == "txtMountPoint");
+                Click(dialog, "Загруз.");
+                Assert.True(TestEnv.WaitFor(() => mounts.Items.Contains("MP1")));
+                mounts.Text = "MP1";
+                Click(dialog, "Подкл.");
+                var ggaTimer = new System.Threading.Timer(_ => rover.Send("$GPGGA,123519.00,5545.1234,N,03736.5678,E,4,12,0.8,150.123,M,14.5,M,1.0,0000*5B\r\n"), null, 0, 300);
+                try
+                {
+                    string wrapped = Encoding.GetEncoding(28591).GetString(frame) + "\r\n";
+                    Assert.True(TestEnv.WaitFor(() => rover.Got.Contains(wrapped) && caster.Got.Contains("\r\n$GPGGA,123519.00"), 8000));
+                    Assert.Contains("$$GI", rover.Got.Substring(rover.Got.IndexOf(wrapped) - 7, 4));
+                    Assert.Contains("Authorization: Basic " + Convert.ToBase64String(Encoding.ASCII.GetBytes("u:p")), caster.Got);
+                }
+                finally { ggaTimer.Dispose(); stream?.Dispose(); }
             }
         }
     }
