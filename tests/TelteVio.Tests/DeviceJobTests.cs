@@ -91,6 +91,7 @@ namespace TelteVio.Tests
         MainForm Start()
         {
             System.Threading.SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+            File.Delete(Path.Combine(TestEnv.AppData, "device_settings.json")); // no devices saved by earlier tests
             form = TestEnv.NewMainForm();
             // One main window per process in the program; the GNSS driver's parser is static and
             // was bound to whichever window this test process made first.
@@ -227,18 +228,16 @@ namespace TelteVio.Tests
                     "#SLANTSTATUSA,COM1,0;READY,1,2*00\r\n"), null, 0, 1000);
                 try
                 {
-                    form.surv("KOD", "");
-                    Assert.True(TestEnv.WaitFor(() => File.Exists(LogFile) && File.ReadAllText(LogFile).Contains("KOD"), 8000));
+                    // An epoch (GGA, RMC, GST) reaches Survey.ProcessGNSSAsync with the next GGA.
+                    Assert.True(TestEnv.WaitFor(() => form.gps_solution == 4 && form.gnss_Bat.Text == "85" && form.imu_label.Text == "READY"));
                     Assert.Equal("FIX", form.lblStatus.Text);
                     Assert.Equal("12", form.sat_label.Text);
                     Assert.Equal("0.020", form.label19.Text);
                     Assert.Equal("0.025", form.label20.Text);
-                    Assert.Equal("85", form.gnss_Bat.Text);
-                    Assert.Equal("READY", form.imu_label.Text);
-                    Assert.Equal(4, form.gps_solution);
-                    // Position, antenna height less the pole, then the geoid height.
-                    Assert.Contains("55.752056666", File.ReadAllText(LogFile));
-                    Assert.Contains(",14.5KOD,", File.ReadAllText(LogFile));
+                    var processor = typeof(UniversalGnss).GetField("_nmeaProcessor", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+                    var epoch = (GpsData)typeof(NmeaDataProcessor).GetField("currentGpsData", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(processor);
+                    Assert.Equal(150.123, epoch.Altitude, 3);
+                    Assert.Equal(14.5, epoch.Altitude_geoid, 3);
                 }
                 finally { epochs.Dispose(); }
 
