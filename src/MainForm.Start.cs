@@ -35,6 +35,8 @@ namespace TelteVio
 
             _deviceManager.AnyDeviceStatusChanged += OnAnyDeviceStatusChanged;
             _deviceManager.AnyDeviceDataReceived += OnAnyDeviceDataReceived;
+            deviceList.DoubleClick += DeviceList_DoubleClick;
+            deviceList.KeyDown += DeviceList_KeyDown;
 
             filesSC_ComboBox.SelectedIndexChanged += filesSC_ComboBox_SelectedIndexChanged;
             FormClosing += MainForm_FormClosing;
