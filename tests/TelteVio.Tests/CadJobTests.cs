@@ -61,7 +61,7 @@ namespace TelteVio.Tests
         void Connect()
         {
             Click(form.button4);
-            Assert.True(TestEnv.WaitFor(() => form.acadInstance.IsConnected && form.richTextBoxLog.Text.Contains("CAD подключен")));
+            Assert.True(TestEnv.Loop(() => form.acadInstance.IsConnected && form.richTextBoxLog.Text.Contains("CAD подключен")));
         }
 
         void Gnss(double x, double y, double z, int epochs = 1)
@@ -69,18 +69,18 @@ namespace TelteVio.Tests
             for (int i = 0; i < epochs; i++)
             {
                 var t = form.survey.ProcessGNSSAsync(new GpsData { Quality = 4, LocalX = x, LocalY = y, LocalZ = z, Latitude = 55.5, Longitude = 37.25, Altitude = 160, Altitude_geoid = 14.5, Dist = 0 });
-                Assert.True(TestEnv.WaitFor(() => t.IsCompleted));
+                Assert.True(TestEnv.Loop(() => t.IsCompleted));
             }
         }
 
         void Ts(double hzRad, double vRad, double dist)
         {
             var t = form.survey.ProcessTSAsync(new TSData(true) { HorizontalAngle = hzRad, VerticalAngle = vRad, Distance = dist });
-            Assert.True(TestEnv.WaitFor(() => t.IsCompleted));
+            Assert.True(TestEnv.Loop(() => t.IsCompleted));
         }
 
         // save_point ends by clearing Code, so the next shot's code is not wiped by this one.
-        bool Recorded(int n) => TestEnv.WaitFor(() => form.richTextBoxLog.Text.Split('\n').Count(l => l.Contains(" записана: ")) == n && form.Code == "");
+        bool Recorded(int n) => TestEnv.Loop(() => form.richTextBoxLog.Text.Split('\n').Count(l => l.Contains(" записана: ")) == n && form.Code == "");
 
         [Fact]
         public void Button4ConnectsToTheStandInAndLoadsTheSymbolLibrary()
@@ -100,7 +100,7 @@ namespace TelteVio.Tests
             Click(form.Button6);
             Gnss(100, 200, 51.8, 3);          // three epochs are averaged (Qualit)
             Assert.True(Recorded(1));
-            TestEnv.WaitFor(() => Of("AcDbText").Count == 3);
+            TestEnv.Loop(() => Of("AcDbText").Count == 3);
             var p = (AcadPoint)Of("AcDbPoint")[0];
             Assert.Equal(new[] { 100, 200, 51.8 - form.GetTextBox14Value() }.Select(v => Math.Round(v, 6)), ((double[])(object)p.Coordinates).Select(v => Math.Round(v, 6)));
             Assert.Equal(new[] { "rc_Number", "rc_Code", "rc_Height" }, Of("AcDbText").Select(e => e.Layer));
@@ -159,7 +159,7 @@ namespace TelteVio.Tests
             Gnss(16, 0, 50, 3);
             Assert.True(Recorded(2));
             Click(form.Button21);
-            Assert.True(TestEnv.WaitFor(() => !form.survey.autosurv_ison && !form.survey.SurvFlag));
+            Assert.True(TestEnv.Loop(() => !form.survey.autosurv_ison && !form.survey.SurvFlag));
             Gnss(30, 0, 50, 3);
             TestEnv.Pump(300);
             Assert.Equal(new[] { 10.0, 16.0 }, Of("AcDbPoint").Select(e => ((double[])(object)((AcadPoint)e).Coordinates)[0]));
@@ -190,22 +190,48 @@ namespace TelteVio.Tests
             Connect();
             var doc = App.ActiveDocument;
             Click(form.Button24);                              // zoom in
-            Assert.True(TestEnv.WaitFor(() => (double)(object)doc.GetVariable("VIEWSIZE") < 9));
+            Assert.True(TestEnv.Loop(() => (double)(object)doc.GetVariable("VIEWSIZE") < 9));
             double size = (double)(object)doc.GetVariable("VIEWSIZE");
             Click(form.Button23);
-            Assert.True(TestEnv.WaitFor(() => (double)(object)doc.GetVariable("VIEWSIZE") > size));
+            Assert.True(TestEnv.Loop(() => (double)(object)doc.GetVariable("VIEWSIZE") > size));
             double y = ((double[])(object)doc.GetVariable("VIEWCTR"))[1];
             Click(form.Button28);                              // pan up
-            Assert.True(TestEnv.WaitFor(() => ((double[])(object)doc.GetVariable("VIEWCTR"))[1] > y));
+            Assert.True(TestEnv.Loop(() => ((double[])(object)doc.GetVariable("VIEWCTR"))[1] > y));
             foreach (var b in new[] { form.Button32, form.Button29, form.Button31, form.button5, form.button7, form.Button30,
                 form.Button34, form.Button35, form.Button37, form.Button36, form.Button47, form.Button46, form.Button39,
                 form.Button33, form.button19, form.button27, form.button20, form.top_view, form.Button41, form.Button44, form.Button38, form.Button42 })
                 Click(b);
             foreach (var cmd in new[] { "'_pan ", "_open ", "_qsave ", "_saveas ", "_UNDO 1 ", "_mredo 1 ", "'_OSNAP ", "\\n", "PICKAUTO 1 ", "PICKAUTO 0 ", "_-VIEW _TOP " })
-                Assert.True(TestEnv.WaitFor(() => Out.Contains("SendCommand \"" + cmd)), cmd);
-            Assert.True(TestEnv.WaitFor(() => Out.Contains("Documents.Add") && Out.Contains("[AutoCAD] Close ")));
+                Assert.True(TestEnv.Loop(() => Out.Contains("SendCommand \"" + cmd)), cmd);
+            Assert.True(TestEnv.Loop(() => Out.Contains("Documents.Add") && Out.Contains("[AutoCAD] Close ")));
             Click(form.button18);
-            Assert.True(TestEnv.WaitFor(() => form.IsDisposed));
+            Assert.True(TestEnv.Loop(() => form.IsDisposed));
+        }
+
+        [Fact]
+        public void LiveMapDrawsTheRoverAndButton25ClearsIt()
+        {
+            Connect();
+            form.GNSS_rb.Checked = true;
+            Click(form.Button26);
+            Gnss(100, 200, 50, 2);
+            Assert.True(TestEnv.Loop(() => Of("AcDbBlockReference").Count == 1 && Of("AcDbText").Count == 1));
+            Click(form.Button25);
+            Assert.True(TestEnv.Loop(() => Out.Contains("Карта полностью очищена")));
+            Assert.Empty(Entities);
+        }
+
+        [Fact]
+        public void Button22StakesOutThePickedPointWithTheDeviationLabels()
+        {
+            Connect();
+            form.GNSS_rb.Checked = true;
+            form.comboBox2.Text = "Точка";
+            Click(form.Button22);    // the stand-in's pick answers the view centre (6, 4.5)
+            Assert.True(TestEnv.Loop(() => form.stake_point_flag));
+            Gnss(9, 8.5, 1.25, 2);
+            Assert.True(TestEnv.Loop(() => form.Label10.Text == "5.000"));
+            Assert.Equal(Math.Abs(1.25 - form.GetTextBox14Value() - form.survey.stake_coord[2]).ToString("0.000"), form.Label18.Text.TrimStart('+', '-'));
         }
     }
 }

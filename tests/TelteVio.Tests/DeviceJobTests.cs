@@ -84,13 +84,8 @@ namespace TelteVio.Tests
     {
         MainForm form;
 
-        /// <summary>
-        /// The main window, with the handlers' awaits resuming on the UI thread as under
-        /// Application.Run (xunit's own context would run them on the thread pool).
-        /// </summary>
         MainForm Start()
         {
-            System.Threading.SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
             File.Delete(Path.Combine(TestEnv.AppData, "device_settings.json")); // no devices saved by earlier tests
             form = TestEnv.NewMainForm();
             // One main window per process in the program; the GNSS driver's parser is static and

@@ -26,9 +26,13 @@ namespace TelteVio.Tests
 
         public static string AppData => Path.Combine(Root, "TelteVio");
 
-        /// <summary>A shown MainForm, its Load run.</summary>
+        /// <summary>
+        /// A shown MainForm, its Load run. The handlers' awaits resume on the UI thread as under
+        /// Application.Run (xunit's own context would run them on the thread pool).
+        /// </summary>
         public static MainForm NewMainForm()
         {
+            System.Threading.SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
             var form = new MainForm();
             form.Show();
             Pump(200);
@@ -42,7 +46,7 @@ namespace TelteVio.Tests
             Pump(50);
         }
 
-        /// <summary>Runs the message loop until the condition holds or the time is up.</summary>
+        /// <summary>Pumps the message loop with DoEvents until the condition holds or the time is up.</summary>
         public static bool WaitFor(Func<bool> condition, int ms = 5000)
         {
             var sw = Stopwatch.StartNew();
@@ -51,6 +55,26 @@ namespace TelteVio.Tests
                 if (condition()) return true;
                 Application.DoEvents();
                 System.Threading.Thread.Sleep(10);
+            }
+            return condition();
+        }
+
+        /// <summary>
+        /// Runs a message loop, as Application.Run does for the program, until the condition holds
+        /// or the time is up. The CAD jobs' chains of awaits hang Mono's DoEvents pump.
+        /// </summary>
+        public static bool Loop(Func<bool> condition, int ms = 5000)
+        {
+            var sw = Stopwatch.StartNew();
+            var loop = new ApplicationContext();
+            using (var timer = new Timer { Interval = 10 })
+            {
+                timer.Tick += (s, e) =>
+                {
+                    if (condition() || sw.ElapsedMilliseconds >= ms) { timer.Stop(); loop.ExitThread(); }
+                };
+                timer.Start();
+                Application.Run(loop);
             }
             return condition();
         }
