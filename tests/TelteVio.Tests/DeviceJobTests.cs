@@ -86,6 +86,8 @@ namespace TelteVio.Tests
 
         MainForm Start()
         {
+            // The device manager is one per process: devices of earlier tests would be found first.
+            foreach (var d in DeviceManager.Instance.GetAllDevices()) DeviceManager.Instance.UnregisterDevice(d.DeviceId);
             File.Delete(Path.Combine(TestEnv.AppData, "device_settings.json")); // no devices saved by earlier tests
             form = TestEnv.NewMainForm();
             // One main window per process in the program; the GNSS driver's parser is static and
