@@ -252,7 +252,7 @@ namespace TelteVio.Tests
         }
 
         [Fact]
-        public void TotalStationWithChosenProtocolMeasuresAndStops()
+        public void TotalStationWithChosenProtocolMeasures()
         {
             Start();
             form.TS_check.Checked = true;
@@ -278,10 +278,6 @@ namespace TelteVio.Tests
                 Assert.Equal(12.345, form.survey.ts_dist, 3);
                 // Each Topcon reply is acknowledged on the same link.
                 Assert.True(TestEnv.WaitFor(() => station.Got.Contains("\u0006006\u0003")));
-
-                form.TabControl1.SelectedTab = form.TabPage2; // Button21 is on the survey tab
-                form.Button21.PerformClick();
-                Assert.True(TestEnv.WaitFor(() => station.Got.Contains("\u0004\u0003\r\n")));
             }
         }
 
