@@ -68,23 +68,25 @@ namespace TelteVio
             {
                 try
                 {
-                    IntPtr hWnd = new IntPtr(acadApp.HWND);
-
-                    // SetForegroundWindow does not un-minimize, so a minimized window is restored
-                    // first.
-                    if (NativeMethods.IsIconic(hWnd))
-                    {
-                        NativeMethods.ShowWindow(hWnd, 9); // SW_RESTORE
-                    }
-
-                    NativeMethods.SetForegroundWindow(hWnd);
-                    NativeMethods.BringWindowToTop(hWnd);
+                    ActivateWindow(new IntPtr(acadApp.HWND));
                 }
                 catch (Exception ex)
                 {
                     Console.WriteLine($"Ошибка при активации окна AutoCAD: {ex.Message}");
                 }
             }
+        }
+
+        internal static void ActivateWindow(IntPtr hWnd)
+        {
+            // SetForegroundWindow does not un-minimize, so a minimized window is restored first.
+            if (NativeMethods.IsIconic(hWnd))
+            {
+                NativeMethods.ShowWindow(hWnd, 9); // SW_RESTORE
+            }
+
+            NativeMethods.SetForegroundWindow(hWnd);
+            NativeMethods.BringWindowToTop(hWnd);
         }
 
         public void Enter()

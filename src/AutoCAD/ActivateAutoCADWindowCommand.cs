@@ -36,15 +36,7 @@ namespace TelteVio.AutoCAD
                     hWnd = new IntPtr(instance.AcadApp.HWND);
                 }
 
-                // SetForegroundWindow does not un-minimize, so a minimized window is restored
-                // first.
-                if (NativeMethods.IsIconic(hWnd))
-                {
-                    NativeMethods.ShowWindow(hWnd, 9); // SW_RESTORE
-                }
-
-                NativeMethods.SetForegroundWindow(hWnd);
-                NativeMethods.BringWindowToTop(hWnd);
+                acad.ActivateWindow(hWnd);
             }
             catch (Exception ex)
             {
