@@ -91,6 +91,7 @@ namespace TelteVio.Tests
             var form = TestEnv.NewMainForm();
             try
             {
+                form.TS_check.Checked = true;             // the saved mode may be GNSS
                 Assert.False(form.filesSC_ComboBox.Visible);
                 form.GNSS_rb.Checked = true;
                 Assert.True(form.filesSC_ComboBox.Visible && form.button1.Visible);
