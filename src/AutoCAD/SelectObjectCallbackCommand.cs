@@ -20,24 +20,10 @@ namespace TelteVio.AutoCAD
 
         public void Execute(acad acadInstance)
         {
-            try
-            {
-                // The object must have been selected in AutoCAD before the call (pickfirst set).
-                var (objectType, coordinates) = acadInstance.SelectAndGetCoordinates();
-
-                _tcs.TrySetResult(new SelectObjectResult
-                {
-                    Success = objectType != "Unknown",
-                    ErrorMessage = objectType != "Unknown" ? null : "Объект не выбран или не поддерживается",
-                    ObjectType = objectType,
-                    Coordinates = coordinates
-                });
-            }
-            catch (Exception ex)
-            {
-                Console.WriteLine("Ошибка в SelectObjectCallbackCommand: " + ex.Message);
-                _tcs.TrySetException(ex);
-            }
+            // The result is built as SelectAndGetCoordinatesCommand builds it, then handed to the caller.
+            var command = new SelectAndGetCoordinatesCommand();
+            command.Execute(acadInstance);
+            _tcs.TrySetResult(command.Result);
         }
     }
 }
