@@ -252,10 +252,11 @@ namespace TelteVio.Tests
         }
 
         [Fact]
-        public void TotalStationWithChosenProtocolMeasures()
+        public void TotalStationWithChosenProtocolMeasuresAndStops()
         {
             Start();
             form.TS_check.Checked = true;
+            form.TS_mode.Text = "Точно"; // an earlier test may have saved tracking, which stops another way
             using (var station = new Peer())
             {
                 station.Reply = (s, line) =>
@@ -278,6 +279,10 @@ namespace TelteVio.Tests
                 Assert.Equal(12.345, form.survey.ts_dist, 3);
                 // Each Topcon reply is acknowledged on the same link.
                 Assert.True(TestEnv.WaitFor(() => station.Got.Contains("\u0006006\u0003")));
+
+                form.TabControl1.SelectedTab = form.TabPage2; // Button21 is on the survey tab
+                form.Button21.PerformClick();
+                Assert.True(TestEnv.Loop(() => station.Got.Contains("\u0004\u0003\r\n")));
             }
         }
 
@@ -300,29 +305,43 @@ namespace TelteVio.Tests
             }
         }
 
-        /// <summary>An RTCM 3 frame (message 1005, zero fields) with its CRC-24Q.</summary>
-        static byte[] Frame()
+        /// <summary>An RTCM 3 frame of the given fields (value, bits), most significant bit first, with its CRC-24Q.</summary>
+        static byte[] Frame(params long[] fields)
         {
-            var f = new byte[3 + 19 + 3];
-            f[0] = 0xD3; f[2] = 19; f[3] = 0x3E; f[4] = 0xD0;
+            var bits = new List<bool>();
+            for (int i = 0; i < fields.Length; i += 2)
+                for (int b = (int)fields[i + 1] - 1; b >= 0; b--) bits.Add(((fields[i] >> b) & 1) != 0);
+            int n = (bits.Count + 7) / 8;
+            var f = new byte[n + 6];
+            f[0] = 0xD3; f[1] = (byte)(n >> 8); f[2] = (byte)n;
+            for (int i = 0; i < bits.Count; i++) if (bits[i]) f[3 + i / 8] |= (byte)(0x80 >> (i % 8));
             int crc = 0;
-            for (int i = 0; i < 22; i++)
+            for (int i = 0; i < n + 3; i++)
             {
                 crc ^= f[i] << 16;
                 for (int b = 0; b < 8; b++) { crc <<= 1; if ((crc & 0x1000000) != 0) crc ^= 0x1864CFB; }
             }
-            f[22] = (byte)(crc >> 16); f[23] = (byte)(crc >> 8); f[24] = (byte)crc;
+            f[n + 3] = (byte)(crc >> 16); f[n + 4] = (byte)(crc >> 8); f[n + 5] = (byte)crc;
             return f;
         }
 
+        // 1021: no names, system 1, mask 0x04 (1025 follows), zero shift, WGS84 axes on both sides.
+        static readonly byte[] Helmert = Frame(1021, 12, 0, 5, 0, 5, 1, 8, 4, 10, 0, 5, 0, 4, 0, 2, 0, 19, 0, 20, 0, 14, 0, 14,
+            0, 23, 0, 23, 0, 23, 0, 32, 0, 32, 0, 32, 0, 25, 8137000, 24, 6752314, 25, 8137000, 24, 6752314, 25, 0, 3, 0, 3);
+        // 1025: transverse Mercator, origin 0°/37.4°, scale 1, false easting 500 km.
+        static readonly byte[] Projection = Frame(1025, 12, 1, 8, 1, 6, 0, 34, 3400000000, 35, 700000000, 30, 500000000, 36, 0, 35);
+
         [Fact]
-        public void NtripMountPointsCorrectionsToReceiverAndGgaToCaster()
+        public void NtripMountPointsCorrectionsToReceiverGgaToCasterAndRtcmCrsForLocalCoordinates()
         {
+            File.WriteAllText(Path.Combine(TestEnv.AppData, "Coord_Systems", "rtcm.txt"), "RTCM 1021-1027");
             Start();
+            form.GNSS_rb.Checked = true;
+            form.filesSC_ComboBox.SelectedItem = "rtcm.txt";
             using (var caster = new Peer())
             using (var rover = new Peer())
             {
-                var frame = Frame();
+                var frame = Frame(1005, 12, 0, 140);
                 System.Threading.Timer stream = null;
                 caster.Reply = (s, line) =>
                 {
@@ -334,7 +353,7 @@ namespace TelteVio.Tests
                     else if (line.StartsWith("GET /MP1 "))
                     {
                         Peer.Send(s, "ICY 200 OK\r\n\r\n");
-                        stream = new System.Threading.Timer(_ => Peer.Send(s, frame), null, 300, 200);
+                        stream = new System.Threading.Timer(_ => Peer.Send(s, frame.Concat(Helmert).Concat(Projection).ToArray()), null, 300, 200);
                     }
                 };
                 // The receiver acknowledges each command (RTK holds corrections until then).
@@ -352,13 +371,21 @@ namespace TelteVio.Tests
                 Assert.True(TestEnv.WaitFor(() => mounts.Items.Contains("MP1")));
                 mounts.Text = "MP1";
                 Click(dialog, "Подкл.");
-                var ggaTimer = new System.Threading.Timer(_ => rover.Send("$GPGGA,123519.00,5545.1234,N,03736.5678,E,4,12,0.8,150.123,M,14.5,M,1.0,0000*5B\r\n"), null, 0, 300);
+                int second = 10;
+                var ggaTimer = new System.Threading.Timer(_ => rover.Send($"$GPGGA,1235{second++}.00,5545.1234,N,03736.5678,E,4,12,0.8,150.123,M,14.5,M,1.0,0000*5B\r\n" +
+                    "$GPGST,123519.00,0.010,0.012,0.008,45.0,0.012,0.016,0.025*4F\r\n"), null, 0, 1000);
                 try
                 {
                     string wrapped = Encoding.GetEncoding(28591).GetString(frame) + "\r\n";
-                    Assert.True(TestEnv.WaitFor(() => rover.Got.Contains(wrapped) && caster.Got.Contains("\r\n$GPGGA,123519.00"), 8000));
+                    Assert.True(TestEnv.WaitFor(() => rover.Got.Contains(wrapped) && caster.Got.Contains("\r\n$GPGGA,1235"), 8000));
                     Assert.Contains("$$GI", rover.Got.Substring(rover.Got.IndexOf(wrapped) - 7, 4));
                     Assert.Contains("Authorization: Basic " + Convert.ToBase64String(Encoding.ASCII.GetBytes("u:p")), caster.Got);
+
+                    // The CRS from 1021 + 1025 gives the local coordinates of the next epoch (cs2cs: 6180976.981, 513152.533).
+                    var processor = typeof(UniversalGnss).GetField("_nmeaProcessor", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+                    Func<GpsData> epoch = () => (GpsData)typeof(NmeaDataProcessor).GetField("currentGpsData", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(processor);
+                    Assert.True(TestEnv.WaitFor(() => Math.Abs(epoch().LocalX - 6180976.981) < 0.01, 8000), $"X={epoch().LocalX}");
+                    Assert.Equal(513152.533, epoch().LocalY, 2);
                 }
                 finally { ggaTimer.Dispose(); stream?.Dispose(); }
             }
