@@ -15,7 +15,14 @@ namespace TelteVio.Tests
     /// </summary>
     public class CadJobTests : IDisposable
     {
-        readonly StringWriter output = new StringWriter();
+        /// <summary>The stand-in's output; <see cref="OnLine"/> sees each line as it is written (a user at the screen).</summary>
+        sealed class Output : StringWriter
+        {
+            public Action<string> OnLine = line => { };
+            public override void WriteLine(string value) { base.WriteLine(value); OnLine(value); }
+        }
+
+        readonly Output output = new Output();
         readonly TextWriter stdout = Console.Out;
         readonly MainForm form;
 
@@ -232,6 +239,38 @@ namespace TelteVio.Tests
             Gnss(9, 8.5, 1.25, 2);
             Assert.True(TestEnv.Loop(() => form.Label10.Text == "5.000"));
             Assert.Equal(Math.Abs(1.25 - form.GetTextBox14Value() - form.survey.stake_coord[2]).ToString("0.000"), form.Label18.Text.TrimStart('+', '-'));
+        }
+
+        [Fact]
+        public void Button22StakesOutTheNearestLineInTheWindowWithCheckBox5()
+        {
+            Connect();
+            form.GNSS_rb.Checked = true;
+            App.ActiveDocument.ModelSpace.AddLine(new[] { 0.0, 0, 0 }, new[] { 12.0, 0, 0 });   // inside the view
+            form.comboBox2.Text = "Линия";
+            form.checkBox5.Checked = true;
+            Click(form.Button22);
+            Assert.True(TestEnv.Loop(() => form.stake_line_flag));
+            Gnss(4, 3, 1.25, 2);
+            Assert.True(TestEnv.Loop(() => form.Label10.Text == "3.000"), form.Label10.Text);
+        }
+
+        [Fact]
+        public void Button22StakesOutThePlaneOfThreePickedPoints()
+        {
+            Connect();
+            form.GNSS_rb.Checked = true;
+            // The user clicks (6, 4.5), then (16, 4.5), then (6, 14.5): the view is moved after each pick.
+            var next = new Queue<double[]>(new[] { new[] { 16.0, 4.5 }, new[] { 6.0, 14.5 } });
+            output.OnLine = line => { if (line.Contains("GetPoint") && next.Count > 0) App.ActiveDocument.SetVariable("VIEWCTR", next.Dequeue()); };
+            form.comboBox2.Text = "Плоск.";
+            TestEnv.OnForm<Form>(d => d.Controls.OfType<Button>().First(b => b.Text == "3 точки").PerformClick(), d => d.Text == "Выберите тип построения");
+            Click(form.Button22);
+            Assert.True(TestEnv.Loop(() => form.stake_plan_flag, 8000));
+            Gnss(8, 6, 1.25, 2);
+            // Inside the triangle: 1.5 m to its nearest side, the height above the plane in Label18.
+            Assert.True(TestEnv.Loop(() => form.Label10.Text.TrimStart('-') == "1.500"), form.Label10.Text);
+            Assert.Equal(Math.Abs(1.25 - form.GetTextBox14Value()).ToString("0.000"), form.Label18.Text.TrimStart('+', '-'));
         }
     }
 }

@@ -115,21 +115,6 @@ namespace TelteVio.Tests
             return null;
         }
 
-        /// <summary>Drives a form (modal ones too) once it is shown, from the message loop.</summary>
-        static void OnForm<T>(Action<T> drive) where T : Form
-        {
-            var timer = new Timer { Interval = 50 };
-            timer.Tick += (s, e) =>
-            {
-                var f = Application.OpenForms.OfType<T>().FirstOrDefault(x => x.Visible);
-                if (f == null) return;
-                timer.Stop();
-                timer.Dispose();
-                drive(f);
-            };
-            timer.Start();
-        }
-
         static void SetLink(Form f, int port)
         {
             Find<TextBox>(f, t => t.Name == "txtHost").Text = "127.0.0.1";
@@ -151,12 +136,12 @@ namespace TelteVio.Tests
             Start();
             using (var station = new Peer())
             {
-                OnForm<AddDeviceDialog>(d =>
+                TestEnv.OnForm<AddDeviceDialog>(d =>
                 {
                     Find<ComboBox>(d, c => c.Items.Contains(ConnectionType.TcpIp)).SelectedItem = ConnectionType.TcpIp;
                     Click(d, "OK");
                 });
-                OnForm<DeviceConnectionForm>(f =>
+                TestEnv.OnForm<DeviceConnectionForm>(f =>
                 {
                     SetLink(f, station.Port);
                     Find<CheckBox>(f).Checked = true;
@@ -167,7 +152,7 @@ namespace TelteVio.Tests
                 Assert.Contains($"\"Port\": {station.Port}", DeviceFile);
 
                 form.deviceList.Items[0].Selected = true;
-                OnForm<DeviceConnectionForm>(f =>
+                TestEnv.OnForm<DeviceConnectionForm>(f =>
                 {
                     Find<TextBox>(f, t => t.Parent == f).Text = "Тахеометр 1";
                     Click(f, "Сохр.");

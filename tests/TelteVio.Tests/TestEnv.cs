@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using Xunit;
 
@@ -77,6 +78,21 @@ namespace TelteVio.Tests
                 Application.Run(loop);
             }
             return condition();
+        }
+
+        /// <summary>Drives a form (modal ones too) once it is shown, from the message loop.</summary>
+        public static void OnForm<T>(Action<T> drive, Func<T, bool> match = null) where T : Form
+        {
+            var timer = new Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                var f = Application.OpenForms.OfType<T>().FirstOrDefault(x => x.Visible && (match == null || match(x)));
+                if (f == null) return;
+                timer.Stop();
+                timer.Dispose();
+                drive(f);
+            };
+            timer.Start();
         }
 
         public static void Pump(int ms) => WaitFor(() => false, ms);
