@@ -158,7 +158,15 @@ namespace TelteVio.Tests
         {
             Connect();
             form.GNSS_rb.Checked = true;
-            form.survey.autosurv_dist = 5;
+            // The distance is set in the dialog of a right click on button93.
+            TestEnv.OnForm<Form>(d =>
+            {
+                d.Controls.OfType<TextBox>().Single().Text = "5";
+                d.AcceptButton.PerformClick();
+            }, d => d.Text == "Расстояние для Автозаписи в метрах.");
+            typeof(Control).GetMethod("OnMouseDown", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(form.button93, new object[] { new MouseEventArgs(MouseButtons.Right, 1, 5, 5, 0) });
+            Assert.Equal(5, form.survey.autosurv_dist);
             Click(form.button93);
             Gnss(10, 0, 50, 3);
             Assert.True(Recorded(1));
