@@ -272,6 +272,30 @@ namespace TelteVio.Tests
         }
 
         [Fact]
+        public void StationStartQueriesFillTheModeAndBatteryLabelsAndTheModeWindowSetsTheMode()
+        {
+            Start();
+            form.TS_check.Checked = true;
+            form.TS_mode.Text = "Точно";
+            using (var station = new Peer())
+            {
+                station.Reply = (s, line) =>
+                {
+                    if (line == "%R1Q,2021:") Peer.Send(s, "%R1P,0,0:0,4\r\n");            // EDM mode 4: long range
+                    else if (line == "%R1Q,5039:") Peer.Send(s, "%R1P,0,0:0,80,0,1\r\n");  // 80 % charge
+                };
+                Connect("TotalStation", "127.0.0.1", station.Port, "Leica GeoCom");
+                Assert.True(TestEnv.WaitFor(() => form.TS_mode.Text == "Длин" && form.label13.Text == "80", 8000), form.TS_mode.Text + " " + form.label13.Text);
+
+                // The mode window (a click on TS_mode) sets the normal mode for the prism shown in label1.
+                form.label1.Text = "ПР";
+                Raise(form.TS_mode, "OnClick", EventArgs.Empty);
+                Click(Application.OpenForms.OfType<Surve_Mode>().Single(), "Норм");
+                Assert.True(TestEnv.WaitFor(() => station.Got.Contains("%R1Q,2020:3\r\n") && form.TS_mode.Text == "Норм"));
+            }
+        }
+
+        [Fact]
         public void StationReplyChunkIsReadLineByLineAndADroppedLinkIsShown()
         {
             Start();
