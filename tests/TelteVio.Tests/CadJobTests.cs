@@ -37,7 +37,7 @@ namespace TelteVio.Tests
             // The code library is read from %APPDATA%/TelteVio/Topolib (Survey.folderPath).
             string lib = Path.Combine(TestEnv.AppData, "Topolib");
             Directory.CreateDirectory(lib);
-            var src = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+            var src = new DirectoryInfo(Path.GetDirectoryName(typeof(TestEnv).Assembly.Location));
             while (!Directory.Exists(Path.Combine(src.FullName, "src", "Topolib"))) src = src.Parent;
             foreach (var f in new[] { "block.txt", "line.txt" })
                 File.Copy(Path.Combine(src.FullName, "src", "Topolib", f), Path.Combine(lib, f), true);
