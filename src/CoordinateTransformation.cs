@@ -1031,8 +1031,8 @@ namespace TelteVio
                         {
                             var point = new ControlPoint
                             {
-                                // Используем существующий формат: имя в последней колонке, если есть
-                                Name = parts.Length > 9 ? parts[9].Trim() : parts[1],
+                                // Имя точки во второй колонке (Name_); в десятой колонке код
+                                Name = parts[1].Trim(),
 
                                 // Координаты из существующих колонок
                                 Latitude = double.Parse(parts[5], CultureInfo.InvariantCulture),

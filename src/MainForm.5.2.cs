@@ -246,14 +246,15 @@ namespace TelteVio
 
         /// <summary>
         /// Lazy lookup. The first registered "TotalStation" that is a UniversalTotalStation is
-        /// cached and returned until the field is reset, e.g. by DeleteDeviceAsync. While none is
-        /// found, the lookup repeats on every access.
+        /// cached and returned while the manager still holds it under its id; a device removed or
+        /// rebuilt under the same id is looked up again. While none is found, the lookup repeats
+        /// on every access.
         /// </summary>
         public UniversalTotalStation CurrentTacheometer
         {
             get
             {
-                if (currentTacheometer == null)
+                if (currentTacheometer == null || _deviceManager.GetDevice(currentTacheometer.DeviceId) != currentTacheometer)
                 {
                     currentTacheometer = _deviceManager
                         .GetDevicesByType("TotalStation")
@@ -276,7 +277,7 @@ namespace TelteVio
         {
             get
             {
-                if (_currentGNSS == null)
+                if (_currentGNSS == null || _deviceManager.GetDevice(_currentGNSS.DeviceId) != _currentGNSS)
                 {
                     _currentGNSS = _deviceManager
                         .GetDevicesByType("GNSS")

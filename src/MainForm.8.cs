@@ -801,7 +801,7 @@ namespace TelteVio
 
         public void Button44_Click(object sender, EventArgs e)
         {
-
+            acadInstance.connetacad();
         }
 
         private void TS_mode_Click(object sender, EventArgs e)

@@ -37,6 +37,8 @@ namespace TelteVio
             _deviceManager.AnyDeviceDataReceived += OnAnyDeviceDataReceived;
             deviceList.DoubleClick += DeviceList_DoubleClick;
             deviceList.KeyDown += DeviceList_KeyDown;
+            foreach (var header in new[] { "Название", "Тип", "Статус", "Подключение", "ID" })
+                deviceList.Columns.Add(header, 150);
 
             filesSC_ComboBox.SelectedIndexChanged += filesSC_ComboBox_SelectedIndexChanged;
             FormClosing += MainForm_FormClosing;

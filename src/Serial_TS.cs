@@ -92,11 +92,15 @@ namespace TelteVio
         }
 
         /// <summary>
-        /// async void: callers cannot await the send or catch its exceptions.
+        /// async void: callers cannot await the send or catch its exceptions. While this port is
+        /// closed, the command goes to the connected total station, as Prism does.
         /// </summary>
         public async void SendMessage(string message, double[] parameters = null)
         {
-            await _commandService.SendCommandAsync(message, parameters);
+            if (!IsConnected && mainForm.IsTacheometerAvailable)
+                await mainForm.CurrentTacheometer.SendCommandAsync(message, parameters);
+            else
+                await _commandService.SendCommandAsync(message, parameters);
         }
 
         public bool IsConnected => _commandService.IsConnected;

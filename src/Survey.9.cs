@@ -134,6 +134,7 @@ namespace TelteVio
                     if (result.CreatedMlineRef != null)
                     {
                         topoMlineRef = result.CreatedMlineRef;
+                        topolineRef = null; // a new multiline ends the open polyline, as CreateNewMline does
                         created = true;
                         Console.WriteLine("[Survey.save_point] Обновлен topoMlineRef");
                     }

@@ -105,8 +105,8 @@ namespace TelteVio.Devices
         {
             try
             {
-                // Cancel first so the reader exits its loop through cancellation before the stream
-                // is closed under it.
+                // Cancel first: the read does not watch the token, so it fails when the stream is
+                // closed under it, and the reader takes that failure as the cancellation.
                 _cancellationTokenSource.Cancel();
                 _networkStream?.Close();
                 _tcpClient?.Close();
@@ -248,7 +248,12 @@ namespace TelteVio.Devices
                 }
                 catch (Exception ex)
                 {
-                    OnErrorOccurred($"TCP read error: {ex.Message}");
+                    // An error after cancellation comes from DisconnectAsync closing the stream, so
+                    // it is not reported.
+                    if (!cancellationToken.IsCancellationRequested)
+                    {
+                        OnErrorOccurred($"TCP read error: {ex.Message}");
+                    }
                     break;
                 }
             }
@@ -256,7 +261,8 @@ namespace TelteVio.Devices
 
         public override void Dispose()
         {
-            // Cancel before disposing the stream so a pending read ends through cancellation.
+            // Cancel before disposing the stream so a pending read that fails on it ends as a
+            // cancellation.
             _cancellationTokenSource?.Cancel();
             _networkStream?.Dispose();
             _tcpClient?.Dispose();

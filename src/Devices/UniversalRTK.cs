@@ -137,8 +137,9 @@ namespace TelteVio.Devices
                     return;
                 }
 
-                // 0xD3 is the RTCM 3 preamble.
-                if (data[0] == 0xD3)
+                // 0xD3 is the RTCM 3 preamble; the rest of a frame kept from the last chunk is
+                // appended whatever its first byte.
+                if (data[0] == 0xD3 || _rtcmBufferPos > 0)
                 {
                     if (_rtcmBufferPos + data.Length > _rtcmBuffer.Length)
                         Array.Resize(ref _rtcmBuffer, _rtcmBuffer.Length * 2);

@@ -113,14 +113,29 @@ namespace TelteVio.Tests
             Assert.Equal(new[] { "rc_Number", "rc_Code", "rc_Height" }, Of("AcDbText").Select(e => e.Layer));
             Assert.Equal("7", ((AcadText)Of("AcDbText")[0]).TextString);
             Assert.Equal("8", form.TextBox13.Text);
-            // A code shot (page 1): the CoordinateTransformation import takes the name from column 9.
+            // A code shot (page 1): the CoordinateTransformation import takes the name from column 1.
             form.button43.Text = "rp7";
             Click(form.button43);
             Gnss(100, 200, 51.8, 3);
             Assert.True(Recorded(2));
             string log = File.ReadAllLines(Path.Combine(TestEnv.AppData, "logs", DateTime.Now.ToString("yyyy-MM-dd") + ".log")).Last();
             Assert.Equal($"GNSS,8,100.000,200.000,{51.8 - form.GetTextBox14Value():F3},55.5,37.25,{160 - form.GetTextBox14Value()},14.5,rp7,,0", log);
-            Assert.Equal("rp7", log.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries)[9]);
+        }
+
+        [Fact]
+        public void Button44TakesTheActiveDrawingAfterANewOne()
+        {
+            Connect();
+            var first = App.ActiveDocument;
+            Click(form.Button34);                              // new drawing
+            Assert.True(TestEnv.Loop(() => App.ActiveDocument != first));
+            Click(form.Button44);
+            form.GNSS_rb.Checked = true;
+            Click(form.Button6);
+            Gnss(100, 200, 51.8, 3);
+            Assert.True(Recorded(1));
+            Assert.Single(Of("AcDbPoint"));
+            Assert.Empty(first.ModelSpace.Cast<AcadEntity>());
         }
 
         [Fact]
@@ -144,6 +159,7 @@ namespace TelteVio.Tests
             Shot(form.button57, "line", form.textBox39, "closed", 1.5);        // page 4
             Shot(form.button77, "line", form.textBox59, "", 2.0);              // page 5: a new line
             Shot(form.Button9, "line", form.TextBox1, "new road", 2.5);        // page 6
+            Shot(form.button77, "line", form.textBox59, "", 3.0);              // goes on with the road, not the open line
             Assert.Equal("tree_дерево", ((AcadBlockReference)Of("AcDbBlockReference").Single()).Name);
             var lines = Of("AcDbPolyline").Cast<AcadLWPolyline>().ToList();
             Assert.Equal(2, lines.Count);
@@ -151,6 +167,7 @@ namespace TelteVio.Tests
             Assert.True(lines[0].Closed);
             Assert.Equal(2 * 4, ((double[])(object)lines[0].Coordinates).Length);   // new, add, close: 3 shots + the start twice
             Assert.Equal("road_дорога", Of("AcDbMline").Single().Layer);
+            Assert.Equal(3 * 3, ((double[])(object)((AcadMLine)Of("AcDbMline").Single()).Coordinates).Length);
             Assert.Contains("TS,", File.ReadAllText(Path.Combine(TestEnv.AppData, "logs", DateTime.Now.ToString("yyyy-MM-dd") + ".log")));
         }
         [Fact]

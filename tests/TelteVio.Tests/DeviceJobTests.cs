@@ -151,7 +151,10 @@ namespace TelteVio.Tests
                 Assert.True(TestEnv.WaitFor(() => station.Accepted == 1 && ListShows("Подключено"), 8000));
                 Assert.Contains($"\"Port\": {station.Port}", DeviceFile);
 
-                form.deviceList.Items[0].Selected = true;
+                // The row is drawn under its columns, where the user's click finds it.
+                var row = form.deviceList.GetItemAt(5, form.deviceList.Items[0].Bounds.Y + 2);
+                Assert.NotNull(row);
+                row.Selected = true;
                 TestEnv.OnForm<DeviceConnectionForm>(f =>
                 {
                     Find<TextBox>(f, t => t.Parent == f).Text = "Тахеометр 1";
@@ -160,9 +163,17 @@ namespace TelteVio.Tests
                 Raise(form.deviceList, "OnDoubleClick", EventArgs.Empty);
                 Assert.Equal("Тахеометр 1", form.deviceList.Items[0].Text);
 
-                // The link drops: the list follows the status.
-                station.Drop();
-                Assert.True(TestEnv.WaitFor(() => ListShows("Отключено")));
+                // The user disconnects in the edit dialog: the closed link is not taken for an error.
+                form.deviceList.Items[0].Selected = true;
+                TestEnv.OnForm<DeviceConnectionForm>(f =>
+                {
+                    Click(f, "Откл.");
+                    TestEnv.WaitFor(() => ListShows("Отключено"));
+                    TestEnv.Pump(1500);
+                    f.Close();
+                });
+                Raise(form.deviceList, "OnDoubleClick", EventArgs.Empty);
+                Assert.True(ListShows("Отключено"), form.deviceList.Items[0].SubItems[2].Text);
 
                 // Next start: restored from device_settings.json and connected again.
                 DeviceManager.Instance.ClearAllDevices();
@@ -228,6 +239,10 @@ namespace TelteVio.Tests
                 form.laser_chek.Checked = false;
                 Assert.True(TestEnv.WaitFor(() => rover.Got.Contains("\0\0\0$laser,1*74\r\n") && rover.Got.Contains("$laser,5*70") && rover.Got.Contains("$laser,2*77")));
 
+                // The receiver deleted (Delete key) and another added: the next command goes to the new one.
+                form.deviceList.Items[0].Selected = true;
+                Raise(form.deviceList, "OnKeyDown", new KeyEventArgs(Keys.Delete));
+                Connect("GNSS", "127.0.0.1", rover.Port);
                 form.TextBox14.Text = "2";
                 form.imu_pole_chek.Checked = true;
                 Click(Application.OpenForms.OfType<INS_AntennaHeight>().Single(), "Установить");
@@ -292,6 +307,11 @@ namespace TelteVio.Tests
                 Raise(form.TS_mode, "OnClick", EventArgs.Empty);
                 Click(Application.OpenForms.OfType<Surve_Mode>().Single(), "Норм");
                 Assert.True(TestEnv.WaitFor(() => station.Got.Contains("%R1Q,2020:3\r\n") && form.TS_mode.Text == "Норм"));
+
+                // A voice command (Button3, the dictation box) goes to the connected station.
+                Raise(form.Button3, "OnClick", EventArgs.Empty);
+                form.TextBox30.Text = "Вера поиск";
+                Assert.True(TestEnv.WaitFor(() => station.Got.Contains("%R1Q,9051:-1,")));
             }
         }
 
@@ -362,7 +382,14 @@ namespace TelteVio.Tests
                     else if (line.StartsWith("GET /MP1 "))
                     {
                         Peer.Send(s, "ICY 200 OK\r\n\r\n");
-                        stream = new System.Threading.Timer(_ => Peer.Send(s, frame.Concat(Helmert).Concat(Projection).ToArray()), null, 300, 200);
+                        // Each write is split inside the first frame, so its rest arrives in a read of its own.
+                        var frames = frame.Concat(Helmert).Concat(Projection).ToArray();
+                        stream = new System.Threading.Timer(_ =>
+                        {
+                            Peer.Send(s, frames.Take(5).ToArray());
+                            System.Threading.Thread.Sleep(30);
+                            Peer.Send(s, frames.Skip(5).ToArray());
+                        }, null, 300, 200);
                     }
                 };
                 // The receiver acknowledges each command (RTK holds corrections until then).

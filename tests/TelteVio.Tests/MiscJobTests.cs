@@ -137,7 +137,7 @@ namespace TelteVio.Tests
                 form.button1.PerformClick();
                 var ct = Application.OpenForms.OfType<CoordinateTransformation>().Single();
 
-                // One point typed in, then a GNSS log (as Survey writes it) imported over it.
+                // One point typed in, then a GNSS log (as Survey writes it, codes repeated) imported over it.
                 Private<TextBox>(ct, "_txtName").Text = "P0";
                 Private<TextBox>(ct, "_txtLatitude").Text = "45.0";
                 Private<TextBox>(ct, "_txtLongitude").Text = "41.0";
@@ -151,11 +151,11 @@ namespace TelteVio.Tests
                 Directory.CreateDirectory(Path.GetDirectoryName(log));
                 var lines = new[] { (45.00, 41.00, 100.0), (45.01, 41.00, 105.0), (45.00, 41.02, 110.0), (45.01, 41.02, 120.0), (45.005, 41.01, 108.0) }
                     .Select((p, i) => FormattableString.Invariant(
-                        $"GNSS,{i + 1},{1000 + (p.Item1 - 45) * 111000 + i * 0.01},{2000 + (p.Item2 - 41) * 78000},{p.Item3 - 20 + i * 0.01},{p.Item1},{p.Item2},{p.Item3},c,a{i + 1},0"));
+                        $"GNSS,{i + 1},{1000 + (p.Item1 - 45) * 111000 + i * 0.01},{2000 + (p.Item2 - 41) * 78000},{p.Item3 - 20 + i * 0.01},{p.Item1},{p.Item2},{p.Item3},14.5,{(i % 2 == 0 ? "ОПОРА" : "Пикет")},,0"));
                 File.WriteAllLines(log, lines);
                 dialogs.Files.Enqueue(log);
                 Find<Button>(ct, b => b.Text.StartsWith("Импорт")).PerformClick();
-                Assert.Equal(5, grid.Rows.Cast<DataGridViewRow>().Count(r => !r.IsNewRow));
+                Assert.Equal(new[] { "1", "2", "3", "4", "5" }, grid.Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow).Select(r => r.Cells["Name"].Value));
 
                 // Adding a point overwrote the base CRS in the text box with a notice; typed back.
                 Private<TextBox>(ct, "_txtProjString").Text = Tmerc;
