@@ -113,7 +113,7 @@ namespace TelteVio.Tests
             Assert.Equal(new[] { "rc_Number", "rc_Code", "rc_Height" }, Of("AcDbText").Select(e => e.Layer));
             Assert.Equal("7", ((AcadText)Of("AcDbText")[0]).TextString);
             Assert.Equal("8", form.TextBox13.Text);
-            // A code shot (page 1): the CoordinateTransformation import takes the name from column 1.
+            // A code shot (page 1): the log line holds the number, then the code after the geoid height.
             form.button43.Text = "rp7";
             Click(form.button43);
             Gnss(100, 200, 51.8, 3);
