@@ -131,8 +131,9 @@ namespace TelteVio.Devices
         {
             try
             {
-                // A leading '$' (0x24) marks NMEA text, which is not RTCM and is never buffered.
-                if (data.Length > 0 && data[0] == 0x24)
+                // A leading '$' (0x24) marks NMEA text, which is not RTCM and is not buffered while
+                // no frame is waiting; the rest of a waiting frame is appended below.
+                if (data.Length > 0 && data[0] == 0x24 && _rtcmBufferPos == 0)
                 {
                     return;
                 }
@@ -153,8 +154,8 @@ namespace TelteVio.Devices
                     while (pos < _rtcmBufferPos - 2)
                     {
                         // The header is the preamble, 6 reserved bits and a 10-bit payload length.
-                        // It is read only once at least 5 bytes from pos are buffered.
-                        if (_rtcmBuffer[pos] == 0xD3 && pos + 5 <= _rtcmBufferPos)
+                        // A frame whose header or body is not complete yet stops the scan below.
+                        if (_rtcmBuffer[pos] == 0xD3)
                         {
                             // The payload length is the low 2 bits of byte 1 followed by byte 2,
                             // giving 0 to 1023. Example: 0xD3 0x01 0x2C gives (1 << 8) | 0x2C =

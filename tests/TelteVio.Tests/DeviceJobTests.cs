@@ -371,6 +371,7 @@ namespace TelteVio.Tests
             using (var rover = new Peer())
             {
                 var frame = Frame(1005, 12, 0, 140);
+                var tagged = Frame(1005, 12, 0x24, 12, 0, 128);
                 System.Threading.Timer stream = null;
                 caster.Reply = (s, line) =>
                 {
@@ -382,13 +383,17 @@ namespace TelteVio.Tests
                     else if (line.StartsWith("GET /MP1 "))
                     {
                         Peer.Send(s, "ICY 200 OK\r\n\r\n");
-                        // Each write is split inside the first frame, so its rest arrives in a read of its own.
-                        var frames = frame.Concat(Helmert).Concat(Projection).ToArray();
+                        // Frames arrive in pieces: the first one's preamble with only 2 bytes behind it,
+                        // and the last one's rest starting with its 0x24 byte.
+                        var frames = frame.Concat(Helmert).Concat(Projection).Concat(tagged).ToArray();
+                        int cut = frames.Length - tagged.Length + 5;
                         stream = new System.Threading.Timer(_ =>
                         {
-                            Peer.Send(s, frames.Take(5).ToArray());
+                            Peer.Send(s, frames.Take(3).ToArray());
                             System.Threading.Thread.Sleep(30);
-                            Peer.Send(s, frames.Skip(5).ToArray());
+                            Peer.Send(s, frames.Skip(3).Take(cut - 3).ToArray());
+                            System.Threading.Thread.Sleep(30);
+                            Peer.Send(s, frames.Skip(cut).ToArray());
                         }, null, 300, 200);
                     }
                 };
@@ -414,6 +419,7 @@ namespace TelteVio.Tests
                 {
                     string wrapped = Encoding.GetEncoding(28591).GetString(frame) + "\r\n";
                     Assert.True(TestEnv.WaitFor(() => rover.Got.Contains(wrapped) && caster.Got.Contains("\r\n$GPGGA,1235"), 8000));
+                    Assert.True(TestEnv.WaitFor(() => rover.Got.Contains(Encoding.GetEncoding(28591).GetString(tagged) + "\r\n")));
                     Assert.Contains("$$GI", rover.Got.Substring(rover.Got.IndexOf(wrapped) - 7, 4));
                     Assert.Contains("Authorization: Basic " + Convert.ToBase64String(Encoding.ASCII.GetBytes("u:p")), caster.Got);
 
