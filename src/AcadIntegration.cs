@@ -91,8 +91,12 @@ namespace TelteVio
                 // non-array value.
                 if (coordObj is double[] coordArray && coordArray.Length > 0)
                 {
+                    // Легкая полилиния хранит пары X,Y
+                    object objectName = GetObjectProperty(polyline, "ObjectName");
+                    bool isLightweight = string.Equals(Convert.ToString(objectName, CultureInfo.InvariantCulture), "AcDbPolyline", StringComparison.OrdinalIgnoreCase);
+
                     // 3D полилиния
-                    if (coordArray.Length % 3 == 0)
+                    if (!isLightweight && coordArray.Length % 3 == 0)
                     {
                         for (int i = 0; i < coordArray.Length; i += 3)
                         {
