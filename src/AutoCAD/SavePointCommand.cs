@@ -350,15 +350,15 @@ namespace TelteVio.AutoCAD
             try
             {
                 // Используем код без префикса (__)
-                string codeToUse = Code;
+                string codeToUse = Code ?? "";
                 
                 // Если код начинается с "__", убираем его для создания точки
-                if (Code.StartsWith("__") && Code.Length > 2)
+                if (codeToUse.StartsWith("__") && codeToUse.Length > 2)
                 {
-                    codeToUse = Code.Substring(2);
+                    codeToUse = codeToUse.Substring(2);
                 }
                 // Для команд LA/LC, если есть UpdatedCode, используем его (он может содержать актуальный слой линии)
-                else if (Code.Length >= 2 && (Code.StartsWith("LA") || Code.StartsWith("LC")))
+                else if (codeToUse.Length >= 2 && (codeToUse.StartsWith("LA") || codeToUse.StartsWith("LC")))
                 {
                     if (!string.IsNullOrEmpty(UpdatedCode) && UpdatedCode.StartsWith("__"))
                     {
@@ -443,7 +443,7 @@ namespace TelteVio.AutoCAD
         private string GetDisplayCode()
         {
             // Используем UpdatedCode если есть, иначе Code
-            string codeToDisplay = !string.IsNullOrEmpty(UpdatedCode) ? UpdatedCode : Code;
+            string codeToDisplay = !string.IsNullOrEmpty(UpdatedCode) ? UpdatedCode : (Code ?? "");
 
             // Убираем префикс __
             if (codeToDisplay.StartsWith("__"))
