@@ -45,7 +45,7 @@ namespace TelteVio.CADIntegration
 
                 // AutoFlush is off because SendLine flushes after every line, so each command
                 // leaves as one write.
-                _writer = new StreamWriter(_tcpClient.GetStream(), Encoding.UTF8) { AutoFlush = false };
+                _writer = new StreamWriter(_tcpClient.GetStream(), new UTF8Encoding(false)) { AutoFlush = false };
                 _reader = new StreamReader(_tcpClient.GetStream(), Encoding.UTF8);
 
                 _isConnected = true;
@@ -101,11 +101,12 @@ namespace TelteVio.CADIntegration
         {
             if (!_isConnected) return Task.CompletedTask;
 
-            var desc = description ?? "";
+            var desc = (description ?? "").Replace(",", ";");
             // Same field layout as SavePointAsync: description fills the code slot, the attribute
-            // is empty, relief is 1 and center is 0. Name and description are sent unescaped, so a
-            // comma in them shifts the later fields.
-            var cmd = $"#svp,{north:F3},{east:F3},{height:F3},{name},{desc},,1,0";
+            // is empty, relief is 1 and center is 0. Commas in name and description are sent as
+            // semicolons.
+            var safeName = (name ?? "").Replace(",", ";");
+            var cmd = FormattableString.Invariant($"#svp,{north:F3},{east:F3},{height:F3},{safeName},{desc},,1,0");
             SendLine(cmd);
             return Task.CompletedTask;
         }
@@ -142,7 +143,7 @@ namespace TelteVio.CADIntegration
 
                 // North comes first, so y is northing and x is easting: x=100, y=200 sends 200
                 // before 100. Each coordinate is rounded to three decimals.
-                var line = $"#svp,{y:F3},{x:F3},{z:F3},{pointNumber},{safeCode},{safeAttribute},{reliefFlag},{centerFlag}";
+                var line = FormattableString.Invariant($"#svp,{y:F3},{x:F3},{z:F3},{pointNumber},{safeCode},{safeAttribute},{reliefFlag},{centerFlag}");
 
                 SendLine(line);
 
@@ -172,7 +173,7 @@ namespace TelteVio.CADIntegration
 
         public Task ZoomScaledAsync(double scaleFactor)
         {
-            SendLine($"#zoom,{scaleFactor:F3}");
+            SendLine(FormattableString.Invariant($"#zoom,{scaleFactor:F3}"));
             return Task.CompletedTask;
         }
 
@@ -198,7 +199,7 @@ namespace TelteVio.CADIntegration
         public Task CenterViewAsync(double north, double east)
         {
             // Centring reuses the point command with name CENTER, height 0, relief 0 and center 1.
-            var cmd = $"#svp,{north:F3},{east:F3},0,CENTER,,,0,1";
+            var cmd = FormattableString.Invariant($"#svp,{north:F3},{east:F3},0,CENTER,,,0,1");
             SendLine(cmd);
             return Task.CompletedTask;
         }
