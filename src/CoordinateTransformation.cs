@@ -558,7 +558,7 @@ namespace TelteVio
                 // Degrees, minutes and seconds are summed as decimal degrees. For example, 55 45
                 // 21 gives 55 + 45/60 + 21/3600 = 55.755833. Degrees and minutes must be integers;
                 // only the seconds may be fractional.
-                decimalDegrees = degrees + minutes / 60.0 + seconds / 3600.0;
+                decimalDegrees = (Math.Abs(degrees) + minutes / 60.0 + seconds / 3600.0) * (parts[0].StartsWith("-") ? -1 : 1);
 
                 // A hemisphere letter is recognized only as the fourth token. S or W negates the
                 // value, and N, E or anything else leaves it positive.
@@ -1331,11 +1331,12 @@ namespace TelteVio
                                   MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     return;
                 }
-                // There is no else branch here. After the Helmert block runs, execution continues
-                // into the affine and height steps, which overwrite the text box with their own
-                // result.
+                // After the Helmert block runs, the method returns, so the affine and height steps
+                // do not overwrite the text box with their own result.
                 if (_cmbTransformationType.SelectedIndex == 2) // 7-параметра
                 {
+                    _affineParams = null;
+                    _heightParams = null;
                     _txtProjString.Text = CalculateFull7ParamTransformation();
                     // The Helmert parameters are read back from the text just generated, so
                     // _helmertParams holds the rounded values that were written (F4 for
@@ -1343,6 +1344,7 @@ namespace TelteVio
                     ParseHelmertParamsFromProjString(_txtProjString.Text);
                     RecalculateCoordinates();
                     UpdateDataGridViewWithCorrections();
+                    return;
                 }
                 // 2. Улучшенные алгоритмы расчета
                 _affineParams = CalculateEnhancedAffineTransformation();
@@ -1441,7 +1443,7 @@ namespace TelteVio
                   "+s={6:F2}",
                   parameters[0], parameters[1], parameters[2],
                   parameters[3], parameters[4], parameters[5],
-                  parameters[6] * 1e6);
+                  (parameters[6] - 1) * 1e6);
         }
 
         public (double x, double y, double z) Apply7ParamTransformation(double lat, double lon, double alt)
@@ -1867,11 +1869,11 @@ namespace TelteVio
                 var (calcX, calcY, calcZ) = Wgs84ToLocalProjection(
                     point.Latitude, point.Longitude, point.Altitude, projString);
 
-                point.CalculatedX = calcX;
-                // The calculated values are the pure base projection of the GNSS point. The fitted
-                // affine and height parameters are not applied here.
-                point.CalculatedY = calcY;
-                point.CalculatedZ = calcZ;
+                point.CalculatedX = _affineParams != null ? _affineParams.A * calcX + _affineParams.B * calcY + _affineParams.C : calcX;
+                // The calculated values are the base projection of the GNSS point with the fitted
+                // affine and height parameters applied when they are present.
+                point.CalculatedY = _affineParams != null ? _affineParams.D * calcX + _affineParams.E * calcY + _affineParams.F : calcY;
+                point.CalculatedZ = _heightParams != null ? _heightParams.K2 * point.Altitude * point.Altitude + _heightParams.K * point.Altitude + _heightParams.M : calcZ;
 
                 // The corrections are derived by ControlPoint from the just-set calculated values,
                 // so they must be updated after all three are assigned.
@@ -1996,20 +1998,20 @@ namespace TelteVio
                 // The affine terms use more digits than GenerateFullProjString (F6 and F9 instead
                 // of F3 and F6), because sxx-style factors near 1 need the extra places to stay
                 // accurate at kilometre offsets.
-                sb.Append($" +xoff={_affineParams.C:F6} +yoff={_affineParams.F:F6}");
-                sb.Append($" +sxx={_affineParams.A:F9} +sxy={_affineParams.B:F9}");
-                sb.Append($" +syx={_affineParams.D:F9} +syy={_affineParams.E:F9}");
+                sb.Append(string.Format(CultureInfo.InvariantCulture, " +xoff={0:F6} +yoff={1:F6}", _affineParams.C, _affineParams.F));
+                sb.Append(string.Format(CultureInfo.InvariantCulture, " +sxx={0:F9} +sxy={1:F9}", _affineParams.A, _affineParams.B));
+                sb.Append(string.Format(CultureInfo.InvariantCulture, " +syx={0:F9} +syy={1:F9}", _affineParams.D, _affineParams.E));
             }
 
             // Добавляем высотные параметры
             if (_heightParams != null)
             {
                 sb.Append($" +geoidgrids=egm08_25.gtx");
-                sb.Append($" +vto_meter={_heightParams.K:F8}");
+                sb.Append(string.Format(CultureInfo.InvariantCulture, " +vto_meter={0:F8}", _heightParams.K));
                 // The second-order height term is emitted only when it is nonzero. A pure linear
                 // fit therefore produces no +vto_meter2 token.
                 if (_heightParams.K2 != 0)
-                    sb.Append($" +vto_meter2={_heightParams.K2:F12}");
+                    sb.Append(string.Format(CultureInfo.InvariantCulture, " +vto_meter2={0:F12}", _heightParams.K2));
             }
 
             return sb.ToString();

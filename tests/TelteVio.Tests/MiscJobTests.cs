@@ -163,6 +163,9 @@ namespace TelteVio.Tests
                 Assert.Contains(dialogs.Boxes, b => b.StartsWith("Результат"));
                 string proj = Private<TextBox>(ct, "_txtProjString").Text;
                 Assert.Contains("+xoff=", proj);
+                // The corrections are what the fit leaves (centimetres here), not the offset of the bare projection.
+                foreach (var row in grid.Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow))
+                    Assert.All(new[] { "CorrectionX", "CorrectionY" }, c => Assert.InRange(double.Parse((string)row.Cells[c].Value, System.Globalization.CultureInfo.InvariantCulture), -1, 1));
 
                 string saved = Path.Combine(TestEnv.AppData, "Coord_Systems", "misc_fit.proj4");
                 dialogs.Files.Enqueue(saved);
