@@ -13,16 +13,15 @@ namespace TelteVio.Devices
     public class BluetoothClassicConnection : DeviceConnection
     {
         /// <summary>
-        /// Recreated nowhere in this class, so once closed in DisconnectAsync or Dispose,
-        /// ConnectAsync on the same instance works on a closed client.
+        /// Recreated by ConnectAsync when a previous DisconnectAsync has closed it.
         /// </summary>
         private BluetoothClient _bluetoothClient;
         private Stream _stream;
         private readonly string _deviceAddress;
         private readonly int _baudRate;
         /// <summary>
-        /// Created once in the constructor and cancelled by DisconnectAsync, so a reconnect on the
-        /// same instance starts a read loop that exits at once.
+        /// Created in the constructor and cancelled by DisconnectAsync; ConnectAsync replaces a
+        /// cancelled source so a reconnect starts a working read loop.
         /// </summary>
         private System.Threading.CancellationTokenSource _cancellationTokenSource;
         /// <summary>
@@ -57,6 +56,13 @@ namespace TelteVio.Devices
             {
                 try
                 {
+                    if (_cancellationTokenSource.IsCancellationRequested)
+                    {
+                        _cancellationTokenSource.Dispose();
+                        _cancellationTokenSource = new System.Threading.CancellationTokenSource();
+                        _bluetoothClient = new BluetoothClient();
+                    }
+
                     var address = BluetoothAddress.Parse(_deviceAddress);
                     var endpoint = new BluetoothEndPoint(address, BluetoothService.SerialPort);
 
@@ -148,6 +154,11 @@ namespace TelteVio.Devices
                         var receivedData = new byte[bytesRead];
                         Array.Copy(_readBuffer, receivedData, bytesRead);
                         OnDataReceived(receivedData);
+                    }
+                    else
+                    {
+                        OnConnectionStateChanged(false);
+                        break;
                     }
                 }
                 catch (OperationCanceledException)
