@@ -492,7 +492,7 @@ namespace TelteVio.Devices
             if (_settings.ConnectionType == ConnectionType.BluetoothClassic)
             {
                 // The 500 ms pause gives the paired-device search a head start before parameters
-                // are applied. WaitForBluetoothDevicesLoaded then waits up to another second.
+                // are applied. WaitForBluetoothDevicesLoaded then waits until the list has loaded.
                 await Task.Delay(500); // Даем время на начало загрузки списка устройств
             }
             // Показываем параметры для выбранного типа
@@ -1339,18 +1339,17 @@ namespace TelteVio.Devices
             }
         }
         /// <summary>
-        /// Polls every 100 ms for up to 10 attempts (about 1 s). The list counts as loaded once its
+        /// Polls every 100 ms until the list has loaded or is gone. The list counts as loaded once its
         /// first item is not the "Загрузка..." placeholder string. A "not found" or error string
-        /// also counts as loaded. After a timeout it only logs, and the caller goes on with
-        /// whatever is in the list.
+        /// also counts as loaded. After 10 attempts (about 1 s) it logs once and keeps waiting.
         /// </summary>
         private async Task WaitForBluetoothDevicesLoaded(ComboBox cmbDevice)
         {
-            // Ждём до 1 секунды, пока список не загрузится
+            // Ждём, пока список не загрузится
             int maxAttempts = 10;
             int attempt = 0;
 
-            while (attempt < maxAttempts)
+            while (!cmbDevice.IsDisposed)
             {
                 if (cmbDevice.Items.Count > 0 &&
                     (!(cmbDevice.Items[0] is string) ||
@@ -1360,11 +1359,11 @@ namespace TelteVio.Devices
                 }
 
                 attempt++;
+                // Если список долго не загружается, логируем и продолжаем ждать
+                if (attempt == maxAttempts)
+                    Console.WriteLine("Таймаут ожидания загрузки Bluetooth устройств");
                 await Task.Delay(100);
             }
-
-            // Если список так и не загрузился, логируем
-            Console.WriteLine("Таймаут ожидания загрузки Bluetooth устройств");
         }
 
         /// <summary>
@@ -1693,6 +1692,7 @@ namespace TelteVio.Devices
             catch (Exception ex)
             {
                 Console.WriteLine($"❌ Ошибка пересоздания устройства: {ex.Message}");
+                throw;
 
 
             }

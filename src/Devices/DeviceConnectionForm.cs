@@ -1084,13 +1084,13 @@ namespace TelteVio.Devices
         /// </summary>
         private async Task WaitForBluetoothDevicesLoaded(ComboBox cmbDevice)
         {
-            // Polls every 100 ms, at most 10 times, so for about one second. If the scan is still
-            // running after that, the method returns anyway and the saved device is not
-            // reselected.
+            // Polls every 100 ms until the scan has filled the list or the list is gone. After 10
+            // attempts (about one second) it logs once and keeps waiting, so the saved device is
+            // reselected after a slow scan too.
             int maxAttempts = 10; // 10 попыток по 100мс = 1 секунда
             int attempt = 0;
 
-            while (attempt < maxAttempts)
+            while (!cmbDevice.IsDisposed)
             {
                 // Проверяем, есть ли реальные устройства в списке
                 if (cmbDevice.Items.Count > 0 &&
@@ -1100,11 +1100,11 @@ namespace TelteVio.Devices
                 }
 
                 attempt++;
+                // Если устройства не загрузились за 1 секунду, логируем и ждём дальше
+                if (attempt == maxAttempts)
+                    Console.WriteLine("Таймаут ожидания загрузки Bluetooth устройств");
                 await Task.Delay(100); // Ждем 100мс
             }
-
-            // Если устройства не загрузились за 1 секунду, выходим
-            Console.WriteLine("Таймаут ожидания загрузки Bluetooth устройств");
         }
 
         /// <summary>
@@ -1424,6 +1424,7 @@ namespace TelteVio.Devices
             catch (Exception ex)
             {
                 Console.WriteLine($"❌ Ошибка пересоздания устройства: {ex.Message}");
+                throw;
             }
         }
 
