@@ -765,7 +765,7 @@ namespace TelteVio.Devices
             bitOffset += 26;
 
             // SNO (30 bits)
-            result.ScaleFactor = ExtractBits(data, bitOffset, 30) * 0.00000000001;
+            result.ScaleFactor = (993000.0 + ExtractBits(data, bitOffset, 30) * 0.00001) * 0.000001;
             bitOffset += 30;
 
             // FE (36 bits)
