@@ -669,16 +669,23 @@ namespace TelteVio.Devices
                 }
 
                 // Шаг 2: Грид
+                double[] planeCorr = null;
                 if (HasGridResiduals)
                 {
                     LogMessage?.Invoke(this, "--- Шаг 2: Грид ---");
                     var gridCorr = InterpolateGridCorrection(lon, lat, h);
                     LogMessage?.Invoke(this, $"Поправки грида: dLon={gridCorr[0]:F6}°, dLat={gridCorr[1]:F6}°, dH={gridCorr[2]:F4}м");
 
-                    // The corrections are in degrees, because the ellipsoidal residuals are
-                    // converted from arcseconds inside InterpolateEllipsoidalGrid.
-                    lon += gridCorr[0];
-                    lat += gridCorr[1];
+                    // The ellipsoidal corrections are in degrees, because the ellipsoidal residuals are
+                    // converted from arcseconds inside InterpolateEllipsoidalGrid. Plane corrections
+                    // are in metres and are added to the projected coordinates.
+                    if (_ellipsoidalGridResiduals == null)
+                        planeCorr = gridCorr;
+                    else
+                    {
+                        lon += gridCorr[0];
+                        lat += gridCorr[1];
+                    }
                     h += gridCorr[2];
                     LogMessage?.Invoke(this, $"После грида: lon={lon:F8}°, lat={lat:F8}°, h={h:F3}м");
                 }
@@ -697,7 +704,22 @@ namespace TelteVio.Devices
                     LogMessage?.Invoke(this, $"  Масштаб: {_projectionParams?.ScaleFactor:F9}");
                     LogMessage?.Invoke(this, $"  FE={_projectionParams?.FalseEasting:F3}м, FN={_projectionParams?.FalseNorthing:F3}м");
 
-                    double[] projected = TransverseMercatorProject(lon, lat, h);
+                    double[] projected;
+                    if ((_projectionParams.StandardParallel1 != 0 && _projectionParams.StandardParallel2 != 0) ||
+                        _projectionParams.AzimuthInitialLine != 0)
+                    {
+                        // The target geographic system (SetGeogCS) takes latitude first.
+                        projected = new double[3];
+                        _wgs84ToLocal.TransformPoint(projected, lat, lon, h);
+                    }
+                    else
+                        projected = TransverseMercatorProject(lon, lat, h);
+
+                    if (planeCorr != null)
+                    {
+                        projected[0] += planeCorr[0];
+                        projected[1] += planeCorr[1];
+                    }
 
                     LogMessage?.Invoke(this, $"Результат проекции: X (Easting)={projected[0]:F3}м, Y (Northing)={projected[1]:F3}м, Z={projected[2]:F3}м");
                     LogMessage?.Invoke(this, "=== КОНЕЦ ТРАНСФОРМАЦИИ ===");
@@ -733,9 +755,9 @@ namespace TelteVio.Devices
 
             try
             {
-                // TransformPoint(lat, lon, h) — OSR Northing=Easting, так что меняем местами
+                // TransformPoint(easting, northing, h) — порядок осей проекции E, N
                 double[] wgs = new double[3];
-                _localToWgs84.TransformPoint(wgs, y, x, z);
+                _localToWgs84.TransformPoint(wgs, x, y, z);
                 double lon = wgs[0];
                 double lat = wgs[1];
                 double h = wgs[2];
@@ -795,9 +817,9 @@ namespace TelteVio.Devices
         private double[] ApplyInverseHelmert(double[] geo)
         {
             double scale = 1.0 / (1.0 + _helmertParams.ScaleCorrection * 1e-6);
-            double rx = -_helmertParams.RotationX * Math.PI / (180.0 * 3600.0);
-            double ry = -_helmertParams.RotationY * Math.PI / (180.0 * 3600.0);
-            double rz = -_helmertParams.RotationZ * Math.PI / (180.0 * 3600.0);
+            double rx = _helmertParams.RotationX * Math.PI / (180.0 * 3600.0);
+            double ry = _helmertParams.RotationY * Math.PI / (180.0 * 3600.0);
+            double rz = _helmertParams.RotationZ * Math.PI / (180.0 * 3600.0);
 
             double X = geo[0], Y = geo[1], Z = geo[2];
 
@@ -847,9 +869,9 @@ namespace TelteVio.Devices
             var mb = _molodenskiBadekasParams;
 
             double scale = 1.0 / (1.0 + mb.ScaleCorrection * 1e-6);
-            double rx = -mb.RotationX * Math.PI / (180.0 * 3600.0);
-            double ry = -mb.RotationY * Math.PI / (180.0 * 3600.0);
-            double rz = -mb.RotationZ * Math.PI / (180.0 * 3600.0);
+            double rx = mb.RotationX * Math.PI / (180.0 * 3600.0);
+            double ry = mb.RotationY * Math.PI / (180.0 * 3600.0);
+            double rz = mb.RotationZ * Math.PI / (180.0 * 3600.0);
 
             double X0 = geo[0] - mb.RotationPointX - mb.DeltaX;
             double Y0 = geo[1] - mb.RotationPointY - mb.DeltaY;

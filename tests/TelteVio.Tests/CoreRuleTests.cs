@@ -7,7 +7,7 @@ using Xunit;
 namespace TelteVio.Tests
 {
     // Rules that the jobs rest on: the licence cipher, the daily survey log, the nearest-object
-    // search of stake-out, the Nikon framing and the WGS84 → local CRS transformation.
+    // search of stake-out, the Nikon framing and the WGS84 → local CRS transformations.
     public class CoreRuleTests
     {
         [Fact]
@@ -82,6 +82,22 @@ namespace TelteVio.Tests
             var shifted = transformer.TransformFromWgs84(39.0, 55.0, 100.0, krass + " +towgs84=23.57,-140.95,-79.8,0,0.35,0.79,-0.22");
             Assert.InRange(shifted.latitude, 300115.86, 300115.90);
             Assert.InRange(shifted.longitude, 588331.13, 588331.17);
+        }
+
+        [Fact]
+        public void RtcmLambertParametersProjectWithLambertNotTransverseMercator()
+        {
+            // 1021 with a zero shift and 1026 (LCC 2SP on WGS84), as UniversalRTK hands them on.
+            var transformer = new TelteVio.Devices.RtcmCoordTransformer();
+            transformer.UpdateHelmertParameters(new TelteVio.Devices.HelmertParameters { UtilizedMessagesMask = 0x08 });
+            transformer.UpdateProjectionParameters(new TelteVio.Devices.ProjectionParameters
+            {
+                OriginLatitude = 45, OriginLongitude = 39, StandardParallel1 = 44, StandardParallel2 = 46, FalseEasting = 500000
+            });
+            // EPSG Guidance Note 7-2 LCC 2SP formulas give 539280.043, 22344.614 (Transverse Mercator would give 539286.02, 22348.38).
+            var local = transformer.TransformWgs84ToLocal(39.5, 45.2, 0);
+            Assert.Equal(539280.043, local[0], 2);
+            Assert.Equal(22344.614, local[1], 2);
         }
     }
 }
