@@ -422,6 +422,7 @@ namespace TelteVio.Devices
                     sb.Append("+proj=omerc ");
                     sb.Append($"+alpha={_projection.AzimuthInitialLine:F9} ");
                     sb.Append($"+gamma={_projection.RectifiedGridAngle:F9} ");
+                    sb.Append($"+lonc={_projection.OriginLongitude:F9} ");
                 }
                 else
                 {
