@@ -15,6 +15,7 @@ namespace TelteVio.Devices
         /// </summary>
         private SerialPort _serialPort;
         private System.Threading.CancellationTokenSource _cancellationTokenSource;
+        private readonly object _readLock = new object();
         private readonly string _portName;
         private readonly int _baudRate;
         private readonly Parity _parity;
@@ -132,25 +133,28 @@ namespace TelteVio.Devices
         {
             try
             {
-                // BytesToRead can be 0 when the poll loop has already drained the port, so Read
-                // gets an empty buffer and returns 0.
-                byte[] buffer = new byte[_serialPort.BytesToRead];
-                int bytesRead = _serialPort.Read(buffer, 0, buffer.Length);
-
-                if (bytesRead > 0)
+                lock (_readLock)
                 {
-                    var receivedData = new byte[bytesRead];
-                    Array.Copy(buffer, receivedData, bytesRead);
+                    // BytesToRead can be 0 when the poll loop has already drained the port, so Read
+                    // gets an empty buffer and returns 0.
+                    byte[] buffer = new byte[_serialPort.BytesToRead];
+                    int bytesRead = _serialPort.Read(buffer, 0, buffer.Length);
 
-                    // Пересылаем данные напрямую
-                    OnDataReceived(receivedData);
-
-                    // Логируем RTK данные
-                    if (receivedData.Length > 0 && receivedData[0] == 0xD3)
+                    if (bytesRead > 0)
                     {
-                        Console.WriteLine($"📡 Serial: получены RTCM данные ({bytesRead} байт)");
-                    }
+                        var receivedData = new byte[bytesRead];
+                        Array.Copy(buffer, receivedData, bytesRead);
 
+                        // Пересылаем данные напрямую
+                        OnDataReceived(receivedData);
+
+                        // Логируем RTK данные
+                        if (receivedData.Length > 0 && receivedData[0] == 0xD3)
+                        {
+                            Console.WriteLine($"📡 Serial: получены RTCM данные ({bytesRead} байт)");
+                        }
+
+                    }
                 }
             }
             catch (Exception ex)
@@ -172,12 +176,15 @@ namespace TelteVio.Devices
                 {
                     if (_serialPort.BytesToRead > 0)
                     {
-                        int bytesRead = await _serialPort.BaseStream.ReadAsync(buffer, 0, buffer.Length, cancellationToken);
-                        if (bytesRead > 0)
+                        lock (_readLock)
                         {
-                            var receivedData = new byte[bytesRead];
-                            Array.Copy(buffer, receivedData, bytesRead);
-                            OnDataReceived(receivedData);
+                            int bytesRead = _serialPort.BytesToRead > 0 ? _serialPort.Read(buffer, 0, buffer.Length) : 0;
+                            if (bytesRead > 0)
+                            {
+                                var receivedData = new byte[bytesRead];
+                                Array.Copy(buffer, receivedData, bytesRead);
+                                OnDataReceived(receivedData);
+                            }
                         }
                     }
                     else
