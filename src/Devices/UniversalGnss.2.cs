@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using System.Collections.Generic;
 using System.Text;
 using System.Linq;
+using System.Globalization;
 
 
 namespace TelteVio.Devices
@@ -14,6 +15,7 @@ namespace TelteVio.Devices
     public class UniversalGnss : BaseDevice
     {
         private readonly System.Text.StringBuilder _dataBuffer = new System.Text.StringBuilder();
+        private readonly System.Threading.SemaphoreSlim _bufferSemaphore = new System.Threading.SemaphoreSlim(1, 1);
         public UniversalRTK RtkDevice { get; set; }
 
 
@@ -146,7 +148,8 @@ namespace TelteVio.Devices
         {
 
             // Добавляем данные в буфер
-            _dataBuffer.Append(e.Data);
+            lock (_dataBuffer)
+                _dataBuffer.Append(e.Data);
 
             // Обрабатываем буфер асинхронно, но без блокировки
              ProcessDataBuffer();
@@ -154,9 +157,12 @@ namespace TelteVio.Devices
 
         private async void ProcessDataBuffer()
         {
+            await _bufferSemaphore.WaitAsync();
             try
             {
-                string buffer = _dataBuffer.ToString();
+                string buffer;
+                lock (_dataBuffer)
+                    buffer = _dataBuffer.ToString();
                 int startIndex = 0;
 
                 while (startIndex < buffer.Length)
@@ -208,15 +214,23 @@ namespace TelteVio.Devices
                 }
 
                 // Удаляем обработанную часть буфера
-                if (startIndex < buffer.Length)
-                    _dataBuffer.Remove(0, startIndex);
-                else
-                    _dataBuffer.Clear();
+                lock (_dataBuffer)
+                {
+                    if (startIndex < buffer.Length)
+                        _dataBuffer.Remove(0, startIndex);
+                    else
+                        _dataBuffer.Remove(0, buffer.Length);
+                }
             }
             catch (Exception)
             {
                 // Очищаем буфер при ошибке
-                _dataBuffer.Clear();
+                lock (_dataBuffer)
+                    _dataBuffer.Clear();
+            }
+            finally
+            {
+                _bufferSemaphore.Release();
             }
         }
 
@@ -265,9 +279,9 @@ namespace TelteVio.Devices
             // Формируем строку-основу: $set_INS_AntennaHeight,1.234
             string commandBase = "$set_INS_AntennaHeight";
             // Height is always written with three decimals, e.g. 1.5 becomes
-            // "$set_INS_AntennaHeight,1.500". The format uses the current culture, so a comma
-            // decimal separator would change the field layout.
-            string commandWithoutChecksum = string.Format("{0},{1:F3}", commandBase, height);
+            // "$set_INS_AntennaHeight,1.500". The format uses the invariant culture, so the
+            // decimal separator is always a point.
+            string commandWithoutChecksum = string.Format(CultureInfo.InvariantCulture, "{0},{1:F3}", commandBase, height);
 
             // Вычисляем XOR-сумму
             string checksum = CalculateChecksum(commandWithoutChecksum);

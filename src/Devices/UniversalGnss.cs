@@ -18,6 +18,7 @@ namespace TelteVio.Devices
         public UniversalRTK? RtkDevice { get; set; }
 
         private readonly StringBuilder _dataBuffer = new StringBuilder();
+        private readonly SemaphoreSlim _bufferSemaphore = new SemaphoreSlim(1, 1);
         private bool isTimerRunning = false;
 
         // Поля для отслеживания ответа
@@ -151,7 +152,8 @@ namespace TelteVio.Devices
 
         private void OnGnssDataReceived(object? sender, DeviceDataReceivedEventArgs e)
         {
-            _dataBuffer.Append(e.Data);
+            lock (_dataBuffer)
+                _dataBuffer.Append(e.Data);
             ProcessDataBuffer();
         }
 
@@ -220,14 +222,18 @@ namespace TelteVio.Devices
 
         /// <summary>
         /// Called on every received chunk. Only complete lines ending in CR LF are handled; any
-        /// trailing partial line stays in _dataBuffer until a later chunk completes it. Any
-        /// exception discards the whole buffer, including unread lines.
+        /// trailing partial line stays in _dataBuffer until a later chunk completes it. Passes run
+        /// one at a time, and a pass removes only what it has read. Any exception discards the
+        /// whole buffer, including unread lines.
         /// </summary>
         private async void ProcessDataBuffer()
         {
+            await _bufferSemaphore.WaitAsync();
             try
             {
-                string buffer = _dataBuffer.ToString();
+                string buffer;
+                lock (_dataBuffer)
+                    buffer = _dataBuffer.ToString();
                 int startIndex = 0;
 
                 while (startIndex < buffer.Length)
@@ -285,14 +291,22 @@ namespace TelteVio.Devices
                 }
 
                 // Удаляем обработанные данные
-                if (startIndex < buffer.Length)
-                    _dataBuffer.Remove(0, startIndex);
-                else
-                    _dataBuffer.Clear();
+                lock (_dataBuffer)
+                {
+                    if (startIndex < buffer.Length)
+                        _dataBuffer.Remove(0, startIndex);
+                    else
+                        _dataBuffer.Remove(0, buffer.Length);
+                }
             }
             catch (Exception)
             {
-                _dataBuffer.Clear(); // Очищаем буфер при ошибке
+                lock (_dataBuffer)
+                    _dataBuffer.Clear(); // Очищаем буфер при ошибке
+            }
+            finally
+            {
+                _bufferSemaphore.Release();
             }
         }
 
@@ -368,9 +382,8 @@ namespace TelteVio.Devices
         public async Task SetAntennaHeight(double height)
         {
             var commandBase = "$set_INS_AntennaHeight";
-            // F3 gives three decimals using the current culture's separator, e.g. 2 becomes
-            // "2.000" where the separator is a dot.
-            var commandWithoutChecksum = $"{commandBase},{height:F3}";
+            // F3 gives three decimals with a dot whatever the culture, e.g. 2 becomes "2.000".
+            var commandWithoutChecksum = FormattableString.Invariant($"{commandBase},{height:F3}");
 
             // NMEA checksum: the characters between '$' and '*'.
             string checksum = CalculateChecksum(commandWithoutChecksum.Substring(1));
@@ -384,7 +397,7 @@ namespace TelteVio.Devices
         public async Task SetAntennaHeight_unicore(double height)
         {
             var commandBase = "CONFIG ANTENNADELTAHEN ";
-            var commandWithoutChecksum = $"{commandBase}{height:F3}";
+            var commandWithoutChecksum = FormattableString.Invariant($"{commandBase}{height:F3}");
 
             await SendCommandAsync(commandWithoutChecksum);
         }
