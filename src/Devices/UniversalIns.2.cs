@@ -49,9 +49,8 @@ namespace TelteVio.Devices
             {
                 byte[] commandString = command;
 
-                // Adding a string to a byte array concatenates the array's type name, not its
-                // contents.
-                int bytesSent = await Connection.SendAsync(commandString + "\r\n");
+                // The bytes are decoded as UTF-8 text and sent as a CR LF terminated line.
+                int bytesSent = await Connection.SendAsync(Encoding.UTF8.GetString(commandString) + "\r\n");
                 return bytesSent > 0;
             }
             catch (Exception ex)
