@@ -55,7 +55,11 @@ namespace TelteVio.Devices
                 {
                 }
 
-                int bytesSent = await Connection.SendAsync(commandString + "\r\n");
+                byte[] payload = new byte[commandString.Length + 2];
+                Buffer.BlockCopy(commandString, 0, payload, 0, commandString.Length);
+                payload[commandString.Length] = (byte)'\r';
+                payload[commandString.Length + 1] = (byte)'\n';
+                int bytesSent = await Connection.SendAsync(payload);
                 return bytesSent > 0;
             }
             catch (Exception ex)
