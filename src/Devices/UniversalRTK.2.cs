@@ -19,8 +19,7 @@ namespace TelteVio.Devices
         private DateTime _lastCommandTime;
         private readonly object _dataLock = new object();
         /// <summary>
-        /// Each timer tick dequeues at most one chunk, so chunks arriving faster than ten per
-        /// second pile up here.
+        /// Each timer tick drains every chunk queued here since the previous tick.
         /// </summary>
         private Queue<byte[]> _dataQueue = new Queue<byte[]>();
         private bool _waitingForAck = false;
@@ -122,18 +121,24 @@ namespace TelteVio.Devices
                     }
                 }
 
-                byte[] data = null;
+                byte[][] chunks = new byte[0][];
                 lock (_dataLock)
                 {
                     // Only the dequeue runs under the lock; forwarding happens outside it so a
                     // slow device does not block the receive handler.
                     if (_dataQueue.Count > 0)
-                        data = _dataQueue.Dequeue();
+                    {
+                        chunks = _dataQueue.ToArray();
+                        _dataQueue.Clear();
+                    }
                 }
 
-                if (data != null)
+                foreach (var data in chunks)
                 {
-                    ForwardToGnssDevices(data);
+                    if (data != null)
+                    {
+                        ForwardToGnssDevices(data);
+                    }
                 }
             }
             catch (Exception ex)

@@ -210,8 +210,8 @@ namespace TelteVio.Devices
         }
 
         /// <summary>
-        /// At most one frame is dequeued per tick. Forwarding therefore tops out at 10 frames a
-        /// second, and a faster source makes the queue grow.
+        /// Each tick drains every frame queued since the previous tick, so the queue does not
+        /// grow behind a fast source.
         /// </summary>
         private void ProcessDataQueue(object state)
         {
@@ -226,16 +226,19 @@ namespace TelteVio.Devices
                     }
                 }
 
-                byte[] dataToProcess = null;
+                byte[][] chunks = new byte[0][];
                 lock (_dataLock)
                 {
                     // Dequeues under the same lock as Enqueue. Forwarding runs outside the lock,
                     // so slow devices do not hold up the receive path.
                     if (_dataQueue.Count > 0)
-                        dataToProcess = _dataQueue.Dequeue();
+                    {
+                        chunks = _dataQueue.ToArray();
+                        _dataQueue.Clear();
+                    }
                 }
 
-                if (dataToProcess != null)
+                foreach (var dataToProcess in chunks)
                 {
                     ForwardToGnssDevices(dataToProcess);
                 }

@@ -428,6 +428,14 @@ namespace TelteVio.Tests
                     Func<GpsData> epoch = () => (GpsData)typeof(NmeaDataProcessor).GetField("currentGpsData", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(processor);
                     Assert.True(TestEnv.WaitFor(() => Math.Abs(epoch().LocalX - 6180976.981) < 0.01, 8000), $"X={epoch().LocalX}");
                     Assert.Equal(513152.533, epoch().LocalY, 2);
+
+                    // The caster sends faster than one frame a tick; each tick forwards all that is queued, so nothing trails the stream's end.
+                    stream.Dispose();
+                    TestEnv.Pump(300);
+                    Func<int> forwarded = () => (rover.Got.Length - rover.Got.Replace(wrapped, "").Length) / wrapped.Length;
+                    int atEnd = forwarded();
+                    TestEnv.Pump(700);
+                    Assert.Equal(atEnd, forwarded());
                 }
                 finally { ggaTimer.Dispose(); stream?.Dispose(); }
             }
