@@ -104,15 +104,15 @@ namespace TelteVio
                 bool improved = false;
 
                 improved |= OptimizeAxis(ref bestErrors.thetaZ_error, minError, maxError,
-                    err => EvaluateError(x, y, z, length, thetaZ_measured - err, thetaY_measured, thetaX_measured,
+                    err => EvaluateError(x, y, z, length, thetaZ_measured - err + bestErrors.thetaZ_error, thetaY_measured, thetaX_measured,
                         bestErrors, trueCoords), ref bestError);
 
                 improved |= OptimizeAxis(ref bestErrors.thetaY_error, minError, maxError,
-                    err => EvaluateError(x, y, z, length, thetaZ_measured, thetaY_measured - err, thetaX_measured,
+                    err => EvaluateError(x, y, z, length, thetaZ_measured, thetaY_measured - err + bestErrors.thetaY_error, thetaX_measured,
                         bestErrors, trueCoords), ref bestError);
 
                 improved |= OptimizeAxis(ref bestErrors.thetaX_error, minError, maxError,
-                    err => EvaluateError(x, y, z, length, thetaZ_measured, thetaY_measured, thetaX_measured - err,
+                    err => EvaluateError(x, y, z, length, thetaZ_measured, thetaY_measured, thetaX_measured - err + bestErrors.thetaX_error,
                         bestErrors, trueCoords), ref bestError);
 
                 if (!improved) break;
