@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics.Eventing.Reader;
 using System.Diagnostics;
+using System.Globalization;
 
 
 namespace TelteVio
@@ -164,51 +165,51 @@ namespace TelteVio
             try
             {
                 // Part[2] - дистанция в метрах
-                if (parts.Length > 2 && double.TryParse(parts[2], out double distance))
+                if (parts.Length > 2 && double.TryParse(parts[2], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double distance))
                 {
-                    // double.TryParse here uses the current culture, so a decimal point may not
-                    // parse on every system locale. A field that fails to parse stays 0.
+                    // double.TryParse here uses the invariant culture, so a decimal point
+                    // parses on every system locale. A field that fails to parse stays 0.
                     result.Distance = distance;
                 }
 
                 // Part[3] - pitch в градусах
-                if (parts.Length > 3 && double.TryParse(parts[3], out double pitch))
+                if (parts.Length > 3 && double.TryParse(parts[3], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double pitch))
                 {
                     result.Pitch = pitch;
                 }
 
                 // Part[4] - roll в градусах
-                if (parts.Length > 4 && double.TryParse(parts[4], out double roll))
+                if (parts.Length > 4 && double.TryParse(parts[4], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double roll))
                 {
                     result.Roll = roll;
                 }
 
                 // Part[5] - yaw в градусах
-                if (parts.Length > 5 && double.TryParse(parts[5], out double yaw))
+                if (parts.Length > 5 && double.TryParse(parts[5], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double yaw))
                 {
                     result.Yaw = yaw;
                 }
 
                 // Part[6] - offset X в см (опционально)
-                if (parts.Length > 6 && double.TryParse(parts[6], out double offsetX))
+                if (parts.Length > 6 && double.TryParse(parts[6], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double offsetX))
                 {
                     result.OffsetX = offsetX;
                 }
 
                 // Part[7] - offset Y в см (опционально)
-                if (parts.Length > 7 && double.TryParse(parts[7], out double offsetY))
+                if (parts.Length > 7 && double.TryParse(parts[7], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double offsetY))
                 {
                     result.OffsetY = offsetY;
                 }
 
                 // Part[8] - offset Z в см (опционально)
-                if (parts.Length > 8 && double.TryParse(parts[8], out double offsetZ))
+                if (parts.Length > 8 && double.TryParse(parts[8], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double offsetZ))
                 {
                     result.OffsetZ = offsetZ;
                 }
 
                 // Part[9] - distance correction в см (опционально)
-                if (parts.Length > 9 && double.TryParse(parts[9], out double distanceCorrection))
+                if (parts.Length > 9 && double.TryParse(parts[9], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double distanceCorrection))
                 {
                     result.DistanceCorrection = distanceCorrection;
                 }
