@@ -92,8 +92,8 @@ namespace TelteVio
 
         /// <summary>
         /// This handler only validates the selection and asks for confirmation. The removal itself
-        /// is done in DeleteDeviceAsync, whose logged exceptions are rethrown and so come out of
-        /// this async void handler.
+        /// is done in DeleteDeviceAsync, whose logged exceptions are rethrown and shown here to the
+        /// user.
         /// </summary>
         private async void BtnDeleteDevice_Click(object sender, EventArgs e)
         {
@@ -131,7 +131,15 @@ namespace TelteVio
 
             if (result == DialogResult.Yes)
             {
-                await DeleteDeviceAsync(deviceId);
+                try
+                {
+                    await DeleteDeviceAsync(deviceId);
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show($"Ошибка удаления устройства: {ex.Message}", "Ошибка",
+                                  MessageBoxButtons.OK, MessageBoxIcon.Error);
+                }
             }
         }
 
@@ -185,6 +193,8 @@ namespace TelteVio
                 // Очищаем ссылки
                 if (currentTacheometer?.DeviceId == deviceId)
                     currentTacheometer = null;
+                if (_currentGNSS?.DeviceId == deviceId)
+                    _currentGNSS = null;
 
                 // Даем время для завершения всех операций
                 await Task.Delay(1000);
@@ -524,10 +534,10 @@ namespace TelteVio
                     {
 
                         double dis;
-                        // NumberStyles.Any with invariant culture takes "." as the decimal point
-                        // and "," as a group separator, so "1.5" gives 1.5 and "1,5" gives 15.
+                        // A comma is read as the decimal point, like ".", so "1.5" and "1,5"
+                        // both give 1.5.
                         // Text that does not parse leaves the distance unchanged, with no message.
-                        if (double.TryParse(textBox.Text, NumberStyles.Any, CultureInfo.InvariantCulture, out dis))
+                        if (double.TryParse(textBox.Text.Replace(',', '.'), NumberStyles.Any, CultureInfo.InvariantCulture, out dis))
                         {
                             survey.autosurv_dist = dis;// Передаём число
                         }
@@ -536,7 +546,7 @@ namespace TelteVio
                     else if (button.Name == "Button22")
                     {
                         double ddis;
-                        if (double.TryParse(textBox.Text, NumberStyles.Any, CultureInfo.InvariantCulture, out ddis))
+                        if (double.TryParse(textBox.Text.Replace(',', '.'), NumberStyles.Any, CultureInfo.InvariantCulture, out ddis))
                         {
                             survey.dopuskstake_dist = ddis;// Передаём число
                         }

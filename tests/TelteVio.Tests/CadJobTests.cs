@@ -175,15 +175,15 @@ namespace TelteVio.Tests
         {
             Connect();
             form.GNSS_rb.Checked = true;
-            // The distance is set in the dialog of a right click on button93.
+            // The distance is set in the dialog of a right click on button93; a comma is a decimal point.
             TestEnv.OnForm<Form>(d =>
             {
-                d.Controls.OfType<TextBox>().Single().Text = "5";
+                d.Controls.OfType<TextBox>().Single().Text = "4,5";
                 d.AcceptButton.PerformClick();
             }, d => d.Text == "Расстояние для Автозаписи в метрах.");
             typeof(Control).GetMethod("OnMouseDown", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
                 .Invoke(form.button93, new object[] { new MouseEventArgs(MouseButtons.Right, 1, 5, 5, 0) });
-            Assert.Equal(5, form.survey.autosurv_dist);
+            Assert.Equal(4.5, form.survey.autosurv_dist);
             Click(form.button93);
             Gnss(10, 0, 50, 3);
             Assert.True(Recorded(1));
