@@ -3,6 +3,7 @@ using System.Drawing;
 using TelteVio.Devices;
 using System.IO;
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Linq;
@@ -48,9 +49,9 @@ namespace TelteVio
                         // silently, and the previous station coordinates stay as they were.
                         if (coords.Length == 3)
                         {
-                            station[0] = double.Parse(coords[0]);
-                            station[1] = double.Parse(coords[1]);
-                            station[2] = double.Parse(coords[2]);
+                            station[0] = double.Parse(coords[0], CultureInfo.InvariantCulture);
+                            station[1] = double.Parse(coords[1], CultureInfo.InvariantCulture);
+                            station[2] = double.Parse(coords[2], CultureInfo.InvariantCulture);
                         }
                     }
                     else if (key == "ts_hi")
@@ -194,7 +195,7 @@ namespace TelteVio
 
 
 
-            settings.Add($"station={station[0]},{station[1]},{station[2]}");
+            settings.Add($"station={station[0].ToString(CultureInfo.InvariantCulture)},{station[1].ToString(CultureInfo.InvariantCulture)},{station[2].ToString(CultureInfo.InvariantCulture)}");
             settings.Add($"ts_hi={ts_hi}");
             settings.Add($"imu_glas_DeltaAngleZ={imu_glas_DeltaAngleZ}");
 

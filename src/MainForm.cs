@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -48,9 +49,9 @@ namespace TelteVio
                         string[] stationParts = value.Split(new[] { ',' });
                         if (stationParts.Length == 3)
                         {
-                            station[0] = double.Parse(stationParts[0]);
-                            station[1] = double.Parse(stationParts[1]);
-                            station[2] = double.Parse(stationParts[2]);
+                            station[0] = double.Parse(stationParts[0], CultureInfo.InvariantCulture);
+                            station[1] = double.Parse(stationParts[1], CultureInfo.InvariantCulture);
+                            station[2] = double.Parse(stationParts[2], CultureInfo.InvariantCulture);
                         }
                     }
                     else if (key == "ts_hi")
@@ -132,7 +133,7 @@ namespace TelteVio
         {
             var lines = new List<string>
             {
-                $"station={station[0]},{station[1]},{station[2]}",
+                $"station={station[0].ToString(CultureInfo.InvariantCulture)},{station[1].ToString(CultureInfo.InvariantCulture)},{station[2].ToString(CultureInfo.InvariantCulture)}",
                 $"ts_hi={ts_hi}",
                 $"imu_glas_DeltaAngleZ={imu_glas_DeltaAngleZ}",
                 $"autosurv_dist={survey.autosurv_dist}",
