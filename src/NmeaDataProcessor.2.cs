@@ -123,10 +123,9 @@ namespace TelteVio
             currentGpsData.Quality = int.TryParse(parts[6], out int quality) ? quality : 0;
             currentGpsData.Sats = int.TryParse(parts[7], out int sats) ? sats : 0;
 
-            // Parsing uses the current culture, so on a comma-decimal locale these parses fail and
-            // the position is not updated.
-            if (double.TryParse(parts[2], out double latitude) && double.TryParse(parts[4], out double longitude) &&
-                double.TryParse(parts[9], out double altitude) && double.TryParse(parts[9], out double altitude_geoid))
+            // Parsing uses the invariant culture, so dotted NMEA numbers parse on any locale.
+            if (double.TryParse(parts[2], NumberStyles.Float, CultureInfo.InvariantCulture, out double latitude) && double.TryParse(parts[4], NumberStyles.Float, CultureInfo.InvariantCulture, out double longitude) &&
+                double.TryParse(parts[9], NumberStyles.Float, CultureInfo.InvariantCulture, out double altitude) && double.TryParse(parts[9], NumberStyles.Float, CultureInfo.InvariantCulture, out double altitude_geoid))
             {
                 // Whole seconds go to the form's clock; the full time string is kept in GGA_time
                 // to detect new epochs.
@@ -172,7 +171,7 @@ namespace TelteVio
             if (parts.Length < 12)
                 return;
 
-            if (double.TryParse(parts[3], out double latitude) && double.TryParse(parts[5], out double longitude))
+            if (double.TryParse(parts[3], NumberStyles.Float, CultureInfo.InvariantCulture, out double latitude) && double.TryParse(parts[5], NumberStyles.Float, CultureInfo.InvariantCulture, out double longitude))
             {
                 latitude = ConvertToDecimalDegrees(latitude, parts[4]);
                 longitude = ConvertToDecimalDegrees(longitude, parts[6]);
@@ -411,12 +410,12 @@ namespace TelteVio
             currentGpsData.LongitudeError = 0;
             currentGpsData.HeightError = 0;
 
-            if (double.TryParse(parts[2], out double rmsValue) &&
-                double.TryParse(parts[3], out double semiMajorAxis) &&
-                double.TryParse(parts[4], out double semiMinorAxis) &&
-                double.TryParse(parts[5], out double orientation) &&
-                double.TryParse(parts[6], out double latitudeError) &&
-                double.TryParse(parts[7], out double longitudeError))
+            if (double.TryParse(parts[2], NumberStyles.Float, CultureInfo.InvariantCulture, out double rmsValue) &&
+                double.TryParse(parts[3], NumberStyles.Float, CultureInfo.InvariantCulture, out double semiMajorAxis) &&
+                double.TryParse(parts[4], NumberStyles.Float, CultureInfo.InvariantCulture, out double semiMinorAxis) &&
+                double.TryParse(parts[5], NumberStyles.Float, CultureInfo.InvariantCulture, out double orientation) &&
+                double.TryParse(parts[6], NumberStyles.Float, CultureInfo.InvariantCulture, out double latitudeError) &&
+                double.TryParse(parts[7], NumberStyles.Float, CultureInfo.InvariantCulture, out double longitudeError))
             {
                 // 🔥 ОБРАБАТЫВАЕМ ПОСЛЕДНИЙ ПАРАМЕТР - с проверкой
                 string heightErrorPart = parts[8];
@@ -427,7 +426,7 @@ namespace TelteVio
                 }
 
                 // Парсим высоту
-                if (double.TryParse(heightErrorPart, out double heightError))
+                if (double.TryParse(heightErrorPart, NumberStyles.Float, CultureInfo.InvariantCulture, out double heightError))
                 {
                     // Сохраняем данные
                     currentGpsData.LatitudeError = latitudeError;

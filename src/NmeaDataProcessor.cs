@@ -151,8 +151,8 @@ public class NmeaDataProcessor
                 currentGpsData.Quality = int.TryParse(parts[6], out var quality) ? quality : 0;
                 currentGpsData.Sats = int.TryParse(parts[7], out var sats) ? sats : 0;
 
-                if (double.TryParse(parts[2], out double lat) && double.TryParse(parts[4], out double lon) &&
-                    double.TryParse(parts[9], out double alt) && double.TryParse(parts[11], out double alt_geoid))
+                if (double.TryParse(parts[2], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double lat) && double.TryParse(parts[4], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double lon) &&
+                    double.TryParse(parts[9], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double alt) && double.TryParse(parts[11], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double alt_geoid))
                 {
                     // gnss_time drops the fractional seconds, e.g. "123519.00" becomes "123519".
                     // GGA_time keeps the full field and serves as the epoch key in
@@ -165,7 +165,7 @@ public class NmeaDataProcessor
                     try
                     {
 
-                        if (double.TryParse(parts[1], out double time_gga))
+                        if (double.TryParse(parts[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double time_gga))
                         {
                             currentGpsData.Time = time_gga;
                         }
@@ -197,7 +197,7 @@ public class NmeaDataProcessor
 
             if (parts.Length >= 12)
             {
-                if (double.TryParse(parts[3], out double lat) && double.TryParse(parts[5], out double lon))
+                if (double.TryParse(parts[3], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double lat) && double.TryParse(parts[5], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double lon))
                 {
                     lat = ConvertToDecimalDegrees(lat, parts[4]);
                     lon = ConvertToDecimalDegrees(lon, parts[6]);
