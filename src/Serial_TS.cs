@@ -107,8 +107,8 @@ namespace TelteVio
 
          private void StartTSDataProcessing()
         {
-            // This loop polls the open port every 100 ms. After an error it waits 1000 ms, so one
-            // bad read does not end it.
+            // This loop runs every 100 ms until cancelled; bytes are read in SerialPort_DataReceived.
+            // After an error it waits 1000 ms, so one error does not end it.
             _tsDataProcessingTask = Task.Run(() => ProcessTSDataAsync(_tsCancellationTokenSource.Token), _tsCancellationTokenSource.Token);
         }
 
@@ -120,13 +120,13 @@ namespace TelteVio
                 {
                     if (serialPort != null && serialPort.IsOpen)
                     {
-                        string data = serialPort.ReadExisting();
-                        if (!string.IsNullOrEmpty(data))
-                        {
-                            await ParseAndProcessTSData(data);
-                        }
+                        // Incoming bytes are read only in SerialPort_DataReceived.
                     }
                     await Task.Delay(100, cancellationToken);
+                }
+                catch (OperationCanceledException) when (cancellationToken.IsCancellationRequested)
+                {
+                    break;
                 }
                 catch (Exception ex)
                 {
@@ -392,33 +392,39 @@ namespace TelteVio
                 Console.WriteLine("Получено data : " + data);
 
                 // Chunks pile up here until a terminator arrives. Example: "A1" then "23\r\n"
-                // leaves the buffer as "A123\r\n", which becomes the message "A123". Any text
-                // after the terminator in the same chunk goes into that message too.
+                // leaves the buffer as "A123\r\n", which becomes the message "A123". Text after
+                // the last terminator stays in the buffer for the next message.
                 messageBuffer.Append(data);
 
                 // Проверяем наличие символов конца пакета в буфере
                 if (ContainsControlCharacters(messageBuffer.ToString()))
                 {
                     string fullMessage = messageBuffer.ToString();
+                    char[] controlChars = { (char)0x03, '\r', '\n', (char)0x06, (char)0x15, (char)0x04 };
+                    int lastEnd = fullMessage.LastIndexOfAny(controlChars);
 
                     // Очищаем буфер для следующего сообщения
                     messageBuffer.Clear();
+                    messageBuffer.Append(fullMessage.Substring(lastEnd + 1));
 
-                    // Очищаем полное сообщение от непечатаемых символов
-                    string cleanedMessage = RemoveControlCharacters(fullMessage);
-
-                    // A chunk made only of terminators, such as a lone "\r\n", cleans to empty and
-                    // is dropped without a parse.
-                    if (!string.IsNullOrWhiteSpace(cleanedMessage))
+                    foreach (string part in fullMessage.Substring(0, lastEnd + 1).Split(controlChars))
                     {
-                        Console.WriteLine($"Получено сообщение: {cleanedMessage}");
+                        // Очищаем полное сообщение от непечатаемых символов
+                        string cleanedMessage = RemoveControlCharacters(part);
 
-                        // Устанавливаем флаг обработки в false перед началом новой обработки
-                        tsProtocol.flag_ok = false;
+                        // A chunk made only of terminators, such as a lone "\r\n", cleans to empty and
+                        // is dropped without a parse.
+                        if (!string.IsNullOrWhiteSpace(cleanedMessage))
+                        {
+                            Console.WriteLine($"Получено сообщение: {cleanedMessage}");
 
-                        // Парсим и обрабатываем сообщение
-                        TSData tsData = tsProtocol.ParseResponse(cleanedMessage);
-                        await ProcessIncomingData(tsData);
+                            // Устанавливаем флаг обработки в false перед началом новой обработки
+                            tsProtocol.flag_ok = false;
+
+                            // Парсим и обрабатываем сообщение
+                            TSData tsData = tsProtocol.ParseResponse(cleanedMessage);
+                            await ProcessIncomingData(tsData);
+                        }
                     }
                 }
             }
@@ -563,8 +569,7 @@ namespace TelteVio
         }
         /// <summary>
         /// Up to 3 attempts. ConnectTS catches its own errors, so a failed open shows up only as
-        /// serialPort.IsOpen being false. The 5000 ms pause runs only when an exception gets out to
-        /// this catch.
+        /// serialPort.IsOpen being false. The 5000 ms pause runs after each failed attempt.
         /// </summary>
         private async Task AttemptReconnect()
         {
@@ -586,6 +591,7 @@ namespace TelteVio
                         mainForm.LogEvent("Переподключение успешно");
                         return;
                     }
+                    await Task.Delay(SerialTimeout); // Пауза между попытками
                 }
                 catch
                 {
