@@ -166,6 +166,7 @@ namespace TelteVio
                     if (subcode == "MN")
                     {
                         topolineRef = null;
+                        topolineRef3d = null;
                         topoMlineRef = null;
                         double[] p1 = { x, y, h, x, y, h };
                         topoMlineRef = acadInstance.CreateMultiline(p1, mainForm.Code.Substring(2));
