@@ -49,7 +49,8 @@ namespace TelteVio
                     // currently in progress.
                     if (elements[1] == "новая" || elements[1] == "new" || (topoMlineRef == null && topolineRef == null && topolineRef3d == null))
                     {
-                        if (elements.Length > 2 && elements[2] != null && elements[2] != "")
+                        if ((elements.Length > 2 && elements[2] != null && elements[2] != "")
+                            || (elements[1] != "новая" && elements[1] != "new" && elements[1] != "замкнуть" && elements[1] != "closed"))
                         {
                             return ProcessLineFile(elements);
                         }
