@@ -219,15 +219,15 @@ namespace TelteVio
         /// </summary>
         public void AddPointToBatch(double x, double y, double z, string description = null)
         {
+            var pointNumber = _pointCounter++;
             if (string.IsNullOrEmpty(description))
             {
-                description = $"Точка_{_pointCounter++}";
+                description = $"Точка_{pointNumber}";
             }
 
-            // PointNumber takes the counter after any increment above, so with a counter of 5 and
-            // no description the label is "Точка_5" while PointNumber is 6. With a description
-            // given, no increment happens and several queued points can share the same
-            // PointNumber.
+            // PointNumber takes the number reserved above, so with a counter of 5 and no
+            // description the label is "Точка_5" and PointNumber is 5. Each queued point gets
+            // its own PointNumber, whether or not a description is given.
             _pendingPoints.Add(new CogoPointData
             {
                 X = x,
@@ -236,7 +236,7 @@ namespace TelteVio
                 Description = description,
                 PointGroupName = _defaultPointGroup,
                 RawDescription = description,
-                PointNumber = _pointCounter
+                PointNumber = pointNumber
             });
 
             Console.WriteLine($"Точка добавлена в очередь: {description} (всего: {_pendingPoints.Count})");
