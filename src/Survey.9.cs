@@ -110,6 +110,8 @@ namespace TelteVio
                 }
                 catch (Exception)
                 {
+                    await command_EndUndo();
+                    throw;
                 }
 
                 // 6. Обновляем ссылки если созданы новые объекты
