@@ -677,7 +677,7 @@ public class TS_protocol
                     string part5 = "PUT/87..10" + TelteVio.GeoCalc.DoubleToStringWithSign(parametr[4], 16, 1000);
                     // Word 21 carries the orientation angle. parametr[5] is passed in the form the
                     // caller supplies, with the same 16-digit, ×1000 formatting.
-                    string part6 = "PUT/21...4+" + TelteVio.GeoCalc.DoubleToStringWithSign(parametr[5], 16, 1000);
+                    string part6 = "PUT/21...4" + TelteVio.GeoCalc.DoubleToStringWithSign(parametr[5], 16, 1000);
                     lastcommand = part1 + "\r\n" + part2 + "\r\n" + part3 + "\r\n" + part4 + "\r\n" + part5 + "\r\n" + part6; // Combine commands with CR+LF
                 }
                 else
