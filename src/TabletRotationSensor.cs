@@ -113,15 +113,23 @@ namespace TelteVio
             // The 16 ms floor is raised to the sensor minimum when the hardware cannot report that
             // fast.
             _compass.ReportInterval = Math.Max(_compass.MinimumReportInterval, 16u);
+
+            _accelerometer.ReadingChanged -= AccelerometerReadingChanged;
+            _compass.ReadingChanged -= CompassReadingChanged;
+            _accelerometer.ReadingChanged += AccelerometerReadingChanged;
+            _compass.ReadingChanged += CompassReadingChanged;
         }
 
         public void Stop()
         {
             // Сбрасываем интервал обновления датчиков
             _accelerometer.ReportInterval = 0;
-            // An interval of 0 hands the rate back to the sensor default; event handlers stay
-            // attached.
+            // An interval of 0 hands the rate back to the sensor default; event handlers are
+            // detached until Start is called again.
             _compass.ReportInterval = 0;
+
+            _accelerometer.ReadingChanged -= AccelerometerReadingChanged;
+            _compass.ReadingChanged -= CompassReadingChanged;
         }
     }
 
