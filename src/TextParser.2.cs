@@ -771,7 +771,10 @@ namespace TelteVio
 
                 // A single-word phrase records that word as the code with an empty attribute. An
                 // empty phrase records an empty code.
-                mainForm.surv(str1, extractedText); 
+                mainForm.Invoke((MethodInvoker)delegate
+                {
+                    mainForm.surv(str1, extractedText);
+                });
             }
         }
 

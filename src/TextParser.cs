@@ -785,7 +785,7 @@ namespace TelteVio
 
                 // Если команда содержит дополнительные данные (например, высоту)
                 if (textl.Length > 1) { Atribute = ExtractSubstringAfter(text, textl[0]); }
-                mainForm.surv(Code, Atribute);
+                mainForm.Invoke((MethodInvoker)(() => { mainForm.surv(Code, Atribute); }));
 
 
             }
