@@ -233,7 +233,7 @@ namespace TelteVio
                         // Everything after the first word and one space is the file name. "open
                         // plan 2" becomes "plan 2", which is looked up as
                         // ...\TelteVio\Project\plan 2.dwg.
-                        filenam = text1.Substring((textl[0].Length + 1)).Trim();
+                        filenam = text1.Substring(textl[0].Length).Trim();
 
                         var savepath1 = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
                         var savepath = Path.Combine(savepath1, "TelteVio", "Project", filenam + ".dwg");
