@@ -474,7 +474,7 @@ namespace TelteVio
                 // Географическая система координат
                 wkt.Append($"  GEOGCS[\"GCS_{ellipsoid.Name}\",\n");
                 wkt.Append($"    DATUM[\"D_{ellipsoid.Name}\",\n");
-                wkt.Append($"      SPHEROID[\"{ellipsoid.Name}\",{ellipsoid.Axis:F10},{ellipsoid.Flat:F10}],\n");
+                wkt.Append(FormattableString.Invariant($"      SPHEROID[\"{ellipsoid.Name}\",{ellipsoid.Axis:F10},{ellipsoid.Flat:F10}]"));
 
                 // TOWGS84 - параметры преобразования в WGS84
                 if (sevenParams != null && sevenParams.Use)
@@ -483,11 +483,11 @@ namespace TelteVio
                     double rxArcsec = sevenParams.RX * 180.0 / Math.PI * 3600;
                     double ryArcsec = sevenParams.RY * 180.0 / Math.PI * 3600;
                     double rzArcsec = sevenParams.RZ * 180.0 / Math.PI * 3600;
-                    double dsPpm = (sevenParams.K - 1) ;
+                    double dsPpm = (sevenParams.K - 1) * 1e6;
 
                     // ! Суммы с плюсом - дох! это инверсия! Для WKT параметры преобразования TOWGS84 описывают, как перевести точку из WGS-84 в вашу систему
-                    wkt.Append($"TOWGS84[{-sevenParams.DX:F6},{-sevenParams.DY:F6},{-sevenParams.DZ:F6}," +
-                              $"{rxArcsec:F6},{ryArcsec:F6},{rzArcsec:F6},{dsPpm:F6}],\n");
+                    wkt.Append($",\n      TOWGS84[{-sevenParams.DX:F6},{-sevenParams.DY:F6},{-sevenParams.DZ:F6}," +
+                              $"{rxArcsec:F6},{ryArcsec:F6},{rzArcsec:F6},{dsPpm:F6}]");
                 }
                 else if (fourParams != null && fourParams.Use)
                 {
@@ -495,7 +495,7 @@ namespace TelteVio
 
                 // This closes the DATUM bracket. It must come after the optional TOWGS84 so that
                 // TOWGS84 stays inside DATUM.
-                wkt.Append("    ],\n");
+                wkt.Append("\n    ],\n");
 
                 // Примечание: WKT не хранит четырехпараметрические преобразования
                 // Они будут применены отдельно в функции TransformWithFourParams
@@ -508,12 +508,12 @@ namespace TelteVio
                 wkt.Append($"  PROJECTION[\"{projMethod}\"],\n");
 
                 // Параметры проекции
-                wkt.Append($"  PARAMETER[\"False_Easting\",{projection.FalseEasting:F6}],\n");
-                wkt.Append($"  PARAMETER[\"False_Northing\",{projection.FalseNorthing:F6}],\n");
+                wkt.Append(FormattableString.Invariant($"  PARAMETER[\"False_Easting\",{projection.FalseEasting:F6}],\n"));
+                wkt.Append(FormattableString.Invariant($"  PARAMETER[\"False_Northing\",{projection.FalseNorthing:F6}],\n"));
                 // The XML central meridian is read in radians, and CentralMeridianDeg turns it
                 // into degrees for WKT. For example, 0.6632 rad gives about 38.0 degrees.
-                wkt.Append($"  PARAMETER[\"Central_Meridian\",{projection.CentralMeridianDeg:F10}],\n");
-                wkt.Append($"  PARAMETER[\"Scale_Factor\",{projection.ScaleFactor:F6}],\n");
+                wkt.Append(FormattableString.Invariant($"  PARAMETER[\"Central_Meridian\",{projection.CentralMeridianDeg:F10}],\n"));
+                wkt.Append(FormattableString.Invariant($"  PARAMETER[\"Scale_Factor\",{projection.ScaleFactor:F6}],\n"));
 
                 // Широта начала отсчета (если есть)
 

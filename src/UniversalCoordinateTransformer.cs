@@ -496,7 +496,7 @@ System.Diagnostics.Debug.WriteLine(
                 wkt.Append($"    DATUM[\"D_{ellipsoidParams.Name}\",\n");
                 // FormattableString.Invariant keeps '.' as the decimal separator whatever the
                 // thread culture; names are inserted unformatted.
-                wkt.Append(FormattableString.Invariant($"      SPHEROID[\"{ellipsoidParams.Name}\",{ellipsoidParams.Axis:F10},{ellipsoidParams.Flat:F10}],\n"));
+                wkt.Append(FormattableString.Invariant($"      SPHEROID[\"{ellipsoidParams.Name}\",{ellipsoidParams.Axis:F10},{ellipsoidParams.Flat:F10}]"));
 
                 // Геодезические параметры
                 if (sevenParams != null && sevenParams.Use)
@@ -514,12 +514,12 @@ System.Diagnostics.Debug.WriteLine(
                     // Формат TOWGS84: [dx, dy, dz, rx, ry, rz, k_factor]
                     // dx, dy, dz в метрах (с обратным знаком)
                     // rx, ry, rz в секундах
-                    wkt.Append(FormattableString.Invariant($"TOWGS84[{-sevenParams.DX:F6},{-sevenParams.DY:F6},{-sevenParams.DZ:F6},") +
-                               FormattableString.Invariant($"{rx_sec:F6},{ry_sec:F6},{rz_sec:F6},{k_scale:F6}],\n"));
+                    wkt.Append(FormattableString.Invariant($",\n      TOWGS84[{-sevenParams.DX:F6},{-sevenParams.DY:F6},{-sevenParams.DZ:F6},") +
+                               FormattableString.Invariant($"{rx_sec:F6},{ry_sec:F6},{rz_sec:F6},{k_scale:F6}]"));
                 }
 
                 // This closes DATUM, so the optional TOWGS84 above stays inside it.
-                wkt.Append("    ],\n");
+                wkt.Append("\n    ],\n");
                 wkt.Append("    PRIMEM[\"Greenwich\",0],\n");
                 wkt.Append("    UNIT[\"Degree\",0.017453292519943295]],\n");
 
