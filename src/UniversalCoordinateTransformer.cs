@@ -284,7 +284,7 @@ namespace TelteVio
 
                             // Применяем поправку по высоте
                             if (_currentHeightParams != null && _currentHeightParams.HasValue)
-                                z += CalculateHeightCorrection(x, y);
+                                z += CalculateHeightCorrection(y, x);
 
                             // Применяем поправку координат
                             if (_currentCorrectParams != null && _currentCorrectParams.HasValue)
@@ -509,7 +509,7 @@ System.Diagnostics.Debug.WriteLine(
                     double rz_sec = sevenParams.RZ * 180.0 / Math.PI * 3600.0;
 
                     // Масштабный множитель
-                    double k_scale = sevenParams.K - 1.0;
+                    double k_scale = (sevenParams.K - 1.0) * 1e6;
 
                     // Формат TOWGS84: [dx, dy, dz, rx, ry, rz, k_factor]
                     // dx, dy, dz в метрах (с обратным знаком)
@@ -920,11 +920,12 @@ System.Diagnostics.Debug.WriteLine(
                 // Пробуем импортировать определение в OSR
                 using (var sr = new SpatialReference(""))
                 {
-                    int result = sr.ImportFromWkt(ref projJson);
+                    int result = sr.SetFromUserInput(projJson);
                     if (result == 0)
                     {
                         // Возвращаем WKT для последующей обработки
-                        return (CrsType.WellKnownText, projJson);
+                        sr.ExportToWkt(out string wkt, new string[] { "FORMAT=WKT2_2018" });
+                        return (CrsType.WellKnownText, wkt);
                     }
                     else
                     {

@@ -111,6 +111,13 @@ namespace OSGeo.OSR
             return OGRERR_NONE;
         }
 
+        /// <summary>WKT1 whatever the options ask for; this stand-in reads it back.</summary>
+        public int ExportToWkt(out string argout, string[] options)
+        {
+            argout = Crs?.Cs.WKT ?? "";
+            return OGRERR_NONE;
+        }
+
         public void Dispose()
         {
         }
