@@ -159,6 +159,8 @@ namespace ValreTia.Client
 
                     var responseSb = new StringBuilder();
                     byte[] buffer = new byte[4096];
+                    Decoder decoder = Encoding.UTF8.GetDecoder();
+                    char[] chars = new char[Encoding.UTF8.GetMaxCharCount(buffer.Length)];
                     DateTime start = DateTime.Now;
                     while ((DateTime.Now - start).TotalMilliseconds < _readTimeoutMs)
                     {
@@ -167,7 +169,8 @@ namespace ValreTia.Client
                             int read = _stream.Read(buffer, 0, buffer.Length);
                             if (read == 0)
                                 throw new ValreTiaException("Connection closed by ValreTia");
-                            responseSb.Append(Encoding.UTF8.GetString(buffer, 0, read));
+                            int charCount = decoder.GetChars(buffer, 0, read, chars, 0);
+                            responseSb.Append(chars, 0, charCount);
                             string accumulated = responseSb.ToString();
                             if (accumulated.Contains("\n"))
                             {
@@ -181,6 +184,7 @@ namespace ValreTia.Client
                             System.Threading.Thread.Sleep(10);
                         }
                     }
+                    Disconnect();
                     throw new ValreTiaException($"Read timeout: no response for {_readTimeoutMs}ms");
                 }
                 catch (ValreTiaException)
