@@ -127,6 +127,8 @@ namespace TelteVio
 
                     // Create a selection set of all entities
                     Autodesk.AutoCAD.Interop.AcadSelectionSet selectionSet = doc.SelectionSets.Add("TempSelectionSet");
+                    try
+                    {
                     selectionSet.Select(Autodesk.AutoCAD.Interop.Common.AcSelect.acSelectionSetAll, modelSpace);
 
                     // Start the bounds at opposite extremes so the first point sets them all; with
@@ -160,8 +162,12 @@ namespace TelteVio
                         height = maxY - minY;
                     }
 
-                    // Clear the selection set
-                    selectionSet.Delete();
+                    }
+                    finally
+                    {
+                        // Clear the selection set
+                        selectionSet.Delete();
+                    }
                 }
                 catch (Exception ex)
                 {
