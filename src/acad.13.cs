@@ -117,7 +117,7 @@ namespace TelteVio
             {
                 try
                 {
-                    doc.ActiveLinetype.Name = linetypeName;
+                    doc.ActiveLinetype = doc.Linetypes.Item(linetypeName);
                 }
                 catch (Exception ex)
                 {
