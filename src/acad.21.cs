@@ -60,14 +60,22 @@ namespace TelteVio
                 // Создаем набор выбора
                 dynamic selectionSets = this.GetProperty(doc, "SelectionSets");
                 // The selection set is deleted after the loop so that the next call can add the
-                // same name again. If an exception escapes before that delete, the set stays in
-                // the document.
+                // same name again. If Select fails, the set is deleted before the error is passed
+                // on.
                 dynamic ss = this.InvokeMethod(selectionSets, "Add", "TempSelection");
 
                 // Выбираем объекты в области
                 object[] filterParams = new object[] { 0, minPoint, maxPoint };
                 // Mode 0 selects objects inside the window defined by the two corner points.
-                this.InvokeMethod(ss, "Select", filterParams);
+                try
+                {
+                    this.InvokeMethod(ss, "Select", filterParams);
+                }
+                catch
+                {
+                    try { this.InvokeMethod(ss, "Delete"); } catch { }
+                    throw;
+                }
 
                 int processedCount = 0;
                 int foundPoints = 0;
@@ -136,17 +144,18 @@ namespace TelteVio
                                 object coordsObj = this.GetProperty(entity, "Coordinates");
                                 // Lightweight polyline coordinates are flat X,Y pairs, with Z set
                                 // to 0 for each vertex. For example, {1,2,3,4} gives (1,2,0) and
-                                // (3,4,0). An odd trailing value is ignored by the integer
-                                // division.
+                                // (3,4,0). Old-style 2D polylines give X,Y,Z triples. A trailing
+                                // partial vertex is ignored by the integer division.
                                 double[] coords = coordsObj as double[];
+                                int stride = entType == "AcDb2dPolyline" ? 3 : 2;
 
                                 if (coords != null)
                                 {
-                                    // coords.Length / 2 rounds down, so an incomplete last pair is
-                                    // never read.
-                                    for (int j = 0; j < coords.Length / 2; j++)
+                                    // coords.Length / stride rounds down, so an incomplete last
+                                    // vertex is never read.
+                                    for (int j = 0; j < coords.Length / stride; j++)
                                     {
-                                        double[] vertex = new double[] { coords[j * 2], coords[j * 2 + 1], 0 };
+                                        double[] vertex = new double[] { coords[j * stride], coords[j * stride + 1], stride == 3 ? coords[j * stride + 2] : 0 };
                                         if (IsPointInRadius(vertex, center, radius))
                                         {
                                             points.Add(vertex);
