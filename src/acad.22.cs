@@ -21,6 +21,7 @@ namespace TelteVio
                 return result;
             }
 
+            dynamic selSet = null;
             try
             {
                 // Получаем параметры области запроса из модели
@@ -52,7 +53,7 @@ namespace TelteVio
                 dynamic selSets = GetProperty(doc, "SelectionSets");
                 // The selection set is named, so it must be deleted after use; the delete step
                 // further down handles that on the normal path.
-                dynamic selSet = InvokeMethod(selSets, "Add", "TempSelection");
+                selSet = InvokeMethod(selSets, "Add", "TempSelection");
 
                 // Выбираем все объекты в прямоугольной области
                 object[] selectArgs = new object[] {
@@ -111,7 +112,6 @@ namespace TelteVio
                                 break;
 
                             case "AcDbPolyline":
-                            case "AcDb2dPolyline":
                                 // Получаем координаты полилинии
                                 object rawCoords = GetProperty(item, "Coordinates");
 
@@ -140,6 +140,7 @@ namespace TelteVio
                                 }
                                 break;
 
+                            case "AcDb2dPolyline":
                             case "AcDb3dPolyline":
                                 double[] coords3d = GetProperty(item, "Coordinates");
 
@@ -217,8 +218,12 @@ namespace TelteVio
             catch (Exception ex)
             {
                 // Any earlier failure ends up here, which returns the points gathered so far; in
-                // that case the selection set is not deleted.
+                // that case the selection set is deleted here if it was created.
                 Console.WriteLine("[acad] Критическая ошибка в GetLinearObjectsInRadius: " + ex.Message);
+                if (selSet != null)
+                {
+                    try { InvokeMethod(selSet, "Delete"); } catch { }
+                }
             }
 
             return result;
