@@ -29,6 +29,7 @@ namespace TelteVio
                 return result;
             }
 
+            AcadSelectionSet selectionSet = null;
             try
             {
                 // The query window is a square of half-width VIEWSIZE around the view centre, e.g.
@@ -39,7 +40,7 @@ namespace TelteVio
 
                 // The selection set is added under a fixed name, and AutoCAD rejects a second set
                 // with the same name while one exists.
-                AcadSelectionSet selectionSet = doc.SelectionSets.Add("TempSelection");
+                selectionSet = doc.SelectionSets.Add("TempSelection");
                 // A crossing selection also takes objects that only partly overlap the window, so
                 // their collected points can lie outside the square.
                 selectionSet.Select(AcSelect.acSelectionSetCrossing, p1, p2);
@@ -138,13 +139,17 @@ namespace TelteVio
                     }
                 }
 
-                // Deleting the set frees its name, so the next call can add "TempSelection" again.
-                selectionSet.Delete();
                 Console.WriteLine($"[acad] Найдено {pointsInRadius} точек в радиусе {radius}");
             }
             catch (Exception ex)
             {
                 Console.WriteLine($"[acad] Ошибка при выборке объектов: {ex.Message}");
+            }
+            finally
+            {
+                // Deleting the set frees its name, so the next call can add "TempSelection" again.
+                if (selectionSet != null)
+                    selectionSet.Delete();
             }
 
             return result;
