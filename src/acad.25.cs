@@ -64,10 +64,11 @@ namespace TelteVio
                     0,
                 };
 
-                // The set is named "TempSelection" and deleted after the loop; if an exception
-                // skips the delete, the name stays taken and the next Add can fail, ending in the
-                // outer catch with an empty list.
+                // The set is named "TempSelection" and deleted after the loop, also when an
+                // exception leaves the selection or the loop early.
                 AcadSelectionSet ss = doc.SelectionSets.Add("TempSelection");
+                try
+                {
                 ss.Select(
                     AcSelect.acSelectionSetCrossing,
                     (double[])boundingBox,
@@ -157,7 +158,11 @@ namespace TelteVio
                     }
                 }
 
-                ss.Delete();
+                }
+                finally
+                {
+                    ss.Delete();
+                }
 
                 Console.WriteLine($"[acad] Найдено {lines.Count} линейных объектов в радиусе {viewSize}");
             }
