@@ -64,7 +64,7 @@ namespace TelteVio
             {
                 if (doc != null)
                 {
-                    doc.SendCommand("_-VIEW _SET _SEISO ");
+                    doc.SendCommand("_-VIEW _SEISO ");
                     doc.Regen(0);
                 }
             }
