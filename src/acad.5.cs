@@ -26,7 +26,13 @@ namespace TelteVio
                     doc.ActiveLayer = layer;
 
                     // Add MLine
-                    AcadMLine mline = doc.ModelSpace.AddMLine(coordinates);
+                    double[] points = new double[coordinates.Length / 2 * 3];
+                    for (int i = 0; i + 1 < coordinates.Length; i += 2)
+                    {
+                        points[i / 2 * 3] = coordinates[i];
+                        points[i / 2 * 3 + 1] = coordinates[i + 1];
+                    }
+                    AcadMLine mline = doc.ModelSpace.AddMLine(points);
                     // Layers.Item(0) is the first layer in the collection, so whatever layer was
                     // active before the call is not restored.
                     doc.ActiveLayer = doc.Layers.Item(0); // Reset to default layer
