@@ -227,7 +227,11 @@ namespace TelteVio
                     // A missing Port key falls back to 2101. A Port value that cannot be converted
                     // throws, which is logged, and null is returned.
                     var host = settings.ConnectionParameters.ContainsKey("Host") ? settings.ConnectionParameters["Host"]?.ToString() : "";
-                    var port = settings.ConnectionParameters.ContainsKey("Port") ? Convert.ToInt32(settings.ConnectionParameters["Port"]) : 2101;
+                    var port = !settings.ConnectionParameters.ContainsKey("Port") ? 2101 :
+                        settings.ConnectionParameters["Port"] is System.Text.Json.JsonElement portElement ?
+                            (portElement.ValueKind == JsonValueKind.Number ? portElement.GetInt32() :
+                                (int.TryParse(portElement.GetString(), out int portResult) ? portResult : 2101)) :
+                            Convert.ToInt32(settings.ConnectionParameters["Port"]);
                     var mountpoint = settings.ConnectionParameters.ContainsKey("MountPoint") ? settings.ConnectionParameters["MountPoint"]?.ToString() : "";
                     var username = settings.ConnectionParameters.ContainsKey("Username") ? settings.ConnectionParameters["Username"]?.ToString() : "";
                     var password = settings.ConnectionParameters.ContainsKey("Password") ? settings.ConnectionParameters["Password"]?.ToString() : "";
