@@ -129,39 +129,38 @@ namespace TelteVio
                     Autodesk.AutoCAD.Interop.AcadSelectionSet selectionSet = doc.SelectionSets.Add("TempSelectionSet");
                     try
                     {
-                    selectionSet.Select(Autodesk.AutoCAD.Interop.Common.AcSelect.acSelectionSetAll, modelSpace);
+                        selectionSet.Select(Autodesk.AutoCAD.Interop.Common.AcSelect.acSelectionSetAll, modelSpace);
 
-                    // Start the bounds at opposite extremes so the first point sets them all; with
-                    // no points the maxima stay below the minima.
-                    double minX = double.MaxValue;
-                    double minY = double.MaxValue;
-                    double maxX = double.MinValue;
-                    double maxY = double.MinValue;
+                        // Start the bounds at opposite extremes so the first point sets them all; with
+                        // no points the maxima stay below the minima.
+                        double minX = double.MaxValue;
+                        double minY = double.MaxValue;
+                        double maxX = double.MinValue;
+                        double maxY = double.MinValue;
 
-                    foreach (Autodesk.AutoCAD.Interop.Common.AcadEntity entity in selectionSet)
-                    {
-                        // Only point entities count toward the extent; lines, text and other
-                        // entities in the selection are skipped.
-                        if (entity is Autodesk.AutoCAD.Interop.Common.AcadPoint point)
+                        foreach (Autodesk.AutoCAD.Interop.Common.AcadEntity entity in selectionSet)
                         {
-                            // Coordinates holds x, y and z; the z value is ignored, so the size is
-                            // measured in plan only.
-                            double[] coords = point.Coordinates;
-                            if (coords[0] < minX) minX = coords[0];
-                            if (coords[1] < minY) minY = coords[1];
-                            if (coords[0] > maxX) maxX = coords[0];
-                            if (coords[1] > maxY) maxY = coords[1];
+                            // Only point entities count toward the extent; lines, text and other
+                            // entities in the selection are skipped.
+                            if (entity is Autodesk.AutoCAD.Interop.Common.AcadPoint point)
+                            {
+                                // Coordinates holds x, y and z; the z value is ignored, so the size is
+                                // measured in plan only.
+                                double[] coords = point.Coordinates;
+                                if (coords[0] < minX) minX = coords[0];
+                                if (coords[1] < minY) minY = coords[1];
+                                if (coords[0] > maxX) maxX = coords[0];
+                                if (coords[1] > maxY) maxY = coords[1];
+                            }
                         }
-                    }
 
-                    // False when no point was found, so width and height stay 0. Example: points
-                    // (2,5) and (10,1) give width 8, height 4.
-                    if (maxX >= minX)
-                    {
-                        width = maxX - minX;
-                        height = maxY - minY;
-                    }
-
+                        // False when no point was found, so width and height stay 0. Example: points
+                        // (2,5) and (10,1) give width 8, height 4.
+                        if (maxX >= minX)
+                        {
+                            width = maxX - minX;
+                            height = maxY - minY;
+                        }
                     }
                     finally
                     {

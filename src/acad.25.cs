@@ -69,95 +69,94 @@ namespace TelteVio
                 AcadSelectionSet ss = doc.SelectionSets.Add("TempSelection");
                 try
                 {
-                ss.Select(
-                    AcSelect.acSelectionSetCrossing,
-                    (double[])boundingBox,
-                    (double[])boundingBox1
-                );
-                foreach (Autodesk.AutoCAD.Interop.Common.AcadEntity entity in ss)
-                {
-                    try
+                    ss.Select(
+                        AcSelect.acSelectionSetCrossing,
+                        (double[])boundingBox,
+                        (double[])boundingBox1
+                    );
+                    foreach (Autodesk.AutoCAD.Interop.Common.AcadEntity entity in ss)
                     {
-                        var points = new List<double[]>();
-                        bool processed = false;
-                        // Преобразуем объект в массив точек в зависимости от типа
-                        if (entity is AcadLine line)
+                        try
                         {
-                            points.Add((double[])line.StartPoint);
-                            points.Add((double[])line.EndPoint);
-                            processed = true;
-                        }
-                        else if (entity is AcadLWPolyline lwPoly)
-                        {
-                            // Для 2D полилиний
-                            var polyPoints = (double[])lwPoly.Coordinates;
-                            // Lightweight polyline coordinates come as flat x,y pairs, so a
-                            // 6-element array yields three points; z is set to 0 so every point
-                            // has three values like the other types.
-                            for (int i = 0; i < polyPoints.Length / 2; i++)
+                            var points = new List<double[]>();
+                            bool processed = false;
+                            // Преобразуем объект в массив точек в зависимости от типа
+                            if (entity is AcadLine line)
                             {
-                                points.Add(new double[] { polyPoints[i * 2], polyPoints[i * 2 + 1], 0 });
+                                points.Add((double[])line.StartPoint);
+                                points.Add((double[])line.EndPoint);
+                                processed = true;
                             }
-                            processed = true;
-                        }
-                        else if (entity is Acad3DPolyline poly3d)
-                        {
-                            // Для 3D полилиний
-                            var polyPoints = (double[])poly3d.Coordinates;
-                            // 3D polyline coordinates are flat x,y,z triples; a 9-element array
-                            // yields three points.
-                            for (int i = 0; i < polyPoints.Length / 3; i++)
+                            else if (entity is AcadLWPolyline lwPoly)
                             {
-                                points.Add(new double[] { polyPoints[i * 3], polyPoints[i * 3 + 1], polyPoints[i * 3 + 2] });
-                            }
-                            processed = true;
-                        }
-                        else if (entity is AcadMLine mline)
-                        {
-                            // Для мультилинии
-                            var polyPoints = (double[])mline.Coordinates;
-                            for (int i = 0; i < polyPoints.Length / 3; i++)
-                            {
-                                points.Add(new double[] { polyPoints[i * 3], polyPoints[i * 3 + 1], polyPoints[i * 3 + 2] });
-                            }
-                            processed = true;
-                        }
-                        else if (entity is AcadPolyline poly)
-                        {
-                            // A separate catch here means a failed coordinate read leaves
-                            // processed false, so the object is skipped while the loop continues.
-                            try
-                            {
-                                // Для полилинии (POLYLINE)
-                                var polyPoints = (double[])poly.Coordinates;
-                                for (int i = 0; i < polyPoints.Length / 3; i++)
+                                // Для 2D полилиний
+                                var polyPoints = (double[])lwPoly.Coordinates;
+                                // Lightweight polyline coordinates come as flat x,y pairs, so a
+                                // 6-element array yields three points; z is set to 0 so every point
+                                // has three values like the other types.
+                                for (int i = 0; i < polyPoints.Length / 2; i++)
                                 {
-                                    points.Add(new double[] {
-                                        polyPoints[i * 3],
-                                        polyPoints[i * 3 + 1],
-                                        polyPoints[i * 3 + 2]
-                                    });
+                                    points.Add(new double[] { polyPoints[i * 2], polyPoints[i * 2 + 1], 0 });
                                 }
                                 processed = true;
                             }
-                            catch (Exception ex)
+                            else if (entity is Acad3DPolyline poly3d)
                             {
-                                Console.WriteLine("Ошибка обработки полилинии: " + ex.Message);
+                                // Для 3D полилиний
+                                var polyPoints = (double[])poly3d.Coordinates;
+                                // 3D polyline coordinates are flat x,y,z triples; a 9-element array
+                                // yields three points.
+                                for (int i = 0; i < polyPoints.Length / 3; i++)
+                                {
+                                    points.Add(new double[] { polyPoints[i * 3], polyPoints[i * 3 + 1], polyPoints[i * 3 + 2] });
+                                }
+                                processed = true;
+                            }
+                            else if (entity is AcadMLine mline)
+                            {
+                                // Для мультилинии
+                                var polyPoints = (double[])mline.Coordinates;
+                                for (int i = 0; i < polyPoints.Length / 3; i++)
+                                {
+                                    points.Add(new double[] { polyPoints[i * 3], polyPoints[i * 3 + 1], polyPoints[i * 3 + 2] });
+                                }
+                                processed = true;
+                            }
+                            else if (entity is AcadPolyline poly)
+                            {
+                                // A separate catch here means a failed coordinate read leaves
+                                // processed false, so the object is skipped while the loop continues.
+                                try
+                                {
+                                    // Для полилинии (POLYLINE)
+                                    var polyPoints = (double[])poly.Coordinates;
+                                    for (int i = 0; i < polyPoints.Length / 3; i++)
+                                    {
+                                        points.Add(new double[] {
+                                            polyPoints[i * 3],
+                                            polyPoints[i * 3 + 1],
+                                            polyPoints[i * 3 + 2]
+                                        });
+                                    }
+                                    processed = true;
+                                }
+                                catch (Exception ex)
+                                {
+                                    Console.WriteLine("Ошибка обработки полилинии: " + ex.Message);
+                                }
+                            }
+
+                            // Добавляем объект, если точки получены
+                            if (processed && points.Count > 0)
+                            {
+                                lines.Add(points);
                             }
                         }
-
-                        // Добавляем объект, если точки получены
-                        if (processed && points.Count > 0)
+                        catch (Exception ex)
                         {
-                            lines.Add(points);
+                            Console.WriteLine("Ошибка обработки объекта: " + ex.Message);
                         }
                     }
-                    catch (Exception ex)
-                    {
-                        Console.WriteLine("Ошибка обработки объекта: " + ex.Message);
-                    }
-                }
-
                 }
                 finally
                 {
