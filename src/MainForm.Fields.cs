@@ -10,7 +10,7 @@ namespace TelteVio
 {
     /// <summary>
     /// Every field of MainForm: the designer's container, the controls that InitializeComponent
-    /// creates (MainForm.6.cs), and the form's state. Controls are internal because Survey,
+    /// creates (MainForm.ControlCreation.cs), and the form's state. Controls are internal because Survey,
     /// TextParser, the device classes and the voice parser read them directly.
     /// </summary>
     public partial class MainForm : Form

@@ -1,6 +1,0 @@
-namespace TelteVio
-{
-    public partial class Survey
-    {
-    }
-}
