@@ -1,45 +1,40 @@
 using System;
-using System.Collections.Generic;
 using System.Text;
-using System.Threading.Tasks;
-using TelteVio;
 using TelteVio.Devices;
-
+using System.Windows;
+using System.Collections.Generic;
+namespace TelteVio
+{
     public class TS_DataProcessor
     {
         private readonly MainForm mainForm;
+        private readonly Devices.UniversalTotalStation parent;
         private TS_protocol tsProtocol;
         private string currentProtocolType;
-        
-        // Статический экземпляр для доступа
-        public static TS_DataProcessor CurrentInstance { get; private set; }
-        
-        // Буфер для накопления данных
+
+        // 🔥 БУФЕР ДЛЯ НАКОПЛЕНИЯ ВХОДЯЩИХ ДАННЫХ
         private readonly StringBuilder dataBuffer = new StringBuilder();
         private readonly object bufferLock = new object();
 
-        public TS_DataProcessor(UniversalTotalStation parent)
+        public TS_DataProcessor(Devices.UniversalTotalStation parent)
         {
+            this.parent = parent;
             mainForm = MainForm.CurrentInstance;
             if (mainForm == null)
             {
                 throw new InvalidOperationException("MainForm не инициализирован");
             }
-            
-            // The last constructed instance replaces any earlier one as CurrentInstance.
-            CurrentInstance = this;
         }
 
+        // 🔥 ИНИЦИАЛИЗАЦИЯ ТОЛЬКО ЛОГИКИ ПРОТОКОЛА
         public void Initialize(string protocolType)
         {
             currentProtocolType = protocolType;
-            tsProtocol = new TS_protocol(protocolType, null, mainForm);
+            tsProtocol = new TS_protocol(protocolType, null, mainForm) { device = parent };
             Console.WriteLine($"✅ TS_DataProcessor инициализирован с протоколом: {protocolType}");
         }
 
-        /// <summary>
-        /// Форматирует команду для отправки на устройство
-        /// </summary>
+        // 🔥 ФОРМИРОВАНИЕ КОМАНДЫ ДЛЯ ОТПРАВКИ (НЕ ПАРСИНГ!)
         public string FormatCommandForSending(string command, double[] parameters = null)
         {
             try
@@ -48,24 +43,19 @@ using TelteVio.Devices;
                 {
                     throw new InvalidOperationException("TS_DataProcessor не инициализирован");
                 }
-                
-                // Делегируем форматирование TS_protocol
+
                 string formattedCommand = tsProtocol.FormatCommand(command, parameters);
                 Console.WriteLine($"🔧 TS_protocol вернул команду: {FormatForLog(formattedCommand)}");
-                
                 return formattedCommand;
             }
             catch (Exception ex)
             {
                 Console.WriteLine($"❌ Ошибка форматирования команды {command}: {ex.Message}");
-                // The exception is logged and rethrown, so callers still see the failure.
                 throw;
             }
         }
 
-        /// <summary>
-        /// Обрабатывает входящие данные, накапливает их в буфер и разбирает полные строки
-        /// </summary>
+        // 🔥 ОБРАБОТКА ВХОДЯЩИХ ДАННЫХ С НАКОПЛЕНИЕМ В БУФЕРЕ
         public TSData ProcessIncomingData(string rawData)
         {
             try
@@ -74,52 +64,52 @@ using TelteVio.Devices;
 
                 lock (bufferLock)
                 {
-                    // Добавляем данные в буфер
+                    // 🔥 ДОБАВЛЯЕМ ДАННЫЕ В БУФЕР
                     dataBuffer.Append(rawData);
-                    
-                    string currentBuffer = dataBuffer.ToString();
-                    
-                    // Ищем конец строки (\r\n)
-                    int lineEndIndex = currentBuffer.IndexOf("\r\n", StringComparison.Ordinal);
-                    
-                    // Only the first complete line is handled per call. Any further complete lines
-                    // remain buffered until the next call appends data.
-                    if (lineEndIndex >= 0)
+                    // Every complete line in the buffer is handled; a trailing partial line
+                    // stays buffered until more data arrives. The first valid measurement, or
+                    // else the last line's result, is returned.
+                    string bufferContent = dataBuffer.ToString();
+                    TSData result = null;
+
+                    // 🔥 ИЩЕМ ПОЛНЫЕ СООБЩЕНИЯ (заканчиваются \r\n)
+                    int endMarkerIndex;
+                    while ((endMarkerIndex = bufferContent.IndexOf("\r\n", StringComparison.Ordinal)) >= 0)
                     {
-                        // Извлекаем полную строку
-                        string completeLine = currentBuffer.Substring(0, lineEndIndex);
-                        
-                        // Удаляем обработанную строку из буфера
-                        dataBuffer.Remove(0, lineEndIndex + 2); // +2 для \r\n
-                        
-                        return ProcessCompleteLine(completeLine);
+                        // 🔥 НАШЛИ ПОЛНОЕ СООБЩЕНИЕ
+                        string completeLine = bufferContent.Substring(0, endMarkerIndex);
+
+                        // 🔥 УДАЛЯЕМ ОБРАБОТАННУЮ ЧАСТЬ ИЗ БУФЕРА
+                        dataBuffer.Remove(0, endMarkerIndex + 2); // +2 для \r\n
+                        bufferContent = dataBuffer.ToString();
+
+                        // 🔥 ОБРАБАТЫВАЕМ ПОЛНОЕ СООБЩЕНИЕ
+                        TSData lineData = ProcessCompleteLine(completeLine);
+                        if (result == null || !result.HasValidMeasurement) result = lineData;
                     }
-                    else
-                    {
-                        Console.WriteLine($"⏳ Данные добавлены в буфер. Текущий буфер: {FormatForLog(currentBuffer)}");
-                        // Returns TSData(false) while the line is still incomplete, so callers
-                        // receive a result on every call.
-                        return new TSData(false);
-                    }
+
+                    if (result != null) return result;
+
+                    // 🔥 ЕЩЕ НЕТ ПОЛНОГО СООБЩЕНИЯ - ЖДЕМ БОЛЬШЕ ДАННЫХ
+                    Console.WriteLine($"⏳ Данные добавлены в буфер. Текущий буфер: {FormatForLog(bufferContent)}");
+                    return new TSData(false); // 🔥 НЕ ВАЛИДНЫЕ ДАННЫЕ - ЖДЕМ ПОЛНОГО СООБЩЕНИЯ
                 }
             }
             catch (Exception ex)
             {
                 Console.WriteLine($"❌ Ошибка обработки данных: {ex.Message}");
-                // Очищаем буфер при ошибке
+                // В случае ошибки очищаем буфер
                 lock (bufferLock)
                 {
-                    // The whole buffer is dropped, including any partial line, so the next line
-                    // received may arrive truncated.
+                    // Any error discards the whole buffer, including partial data of the next
+                    // message.
                     dataBuffer.Clear();
                 }
                 return new TSData(false);
             }
         }
 
-        /// <summary>
-        /// Обрабатывает полную строку данных
-        /// </summary>
+        // 🔥 ОБРАБОТКА ПОЛНОЙ СТРОКИ
         private TSData ProcessCompleteLine(string completeLine)
         {
             try
@@ -129,18 +119,15 @@ using TelteVio.Devices;
                 if (tsProtocol == null)
                     throw new InvalidOperationException("TS_DataProcessor не инициализирован");
 
-                // The UI update and survey hand-off run in the order shown. ProcessWithSurvey is
-                // async void and is not awaited, so the parsed data returns before survey has
-                // finished.
-                var tsData = tsProtocol.ParseResponse(completeLine);
+                TSData result = tsProtocol.ParseResponse(completeLine);
+
+                // 🔥 ОБНОВЛЯЕМ UI С ПОЛУЧЕННЫМИ ДАННЫМИ
+                UpdateUIWithTSData(result);
+
+                // 🔥 НЕМЕДЛЕННО ОБРАБАТЫВАЕМ В SURVEY
+                ProcessWithSurvey(result);
                 
-                // Обновляем интерфейс
-                UpdateUIWithTSData(tsData);
-                
-                // Передаем данные в Survey для обработки
-                ProcessWithSurvey(tsData);
-                
-                return tsData;
+                return result;
             }
             catch (Exception ex)
             {
@@ -149,9 +136,7 @@ using TelteVio.Devices;
             }
         }
 
-        /// <summary>
-        /// Очищает буфер данных
-        /// </summary>
+        // 🔥 ОЧИСТКА БУФЕРА
         public void ClearBuffer()
         {
             lock (bufferLock)
@@ -161,13 +146,9 @@ using TelteVio.Devices;
             }
         }
 
-        /// <summary>
-        /// Передает данные ТС в Survey для обработки
-        /// </summary>
+         // 🔥 ОБРАБОТКА ЧЕРЕЗ SURVEY
         private async void ProcessWithSurvey(TSData tsData)
         {
-            // Exceptions from survey are caught and logged here because an async void method
-            // cannot pass them to the caller.
             try
             {
                 if (mainForm?.survey != null)
@@ -185,59 +166,31 @@ using TelteVio.Devices;
             }
         }
 
-        /// <summary>
-        /// Форматирует текст для логирования (заменяет управляющие символы)
-        /// </summary>
+        // 🔥 ВСПОМОГАТЕЛЬНЫЕ МЕТОДЫ
         private string FormatForLog(string text)
         {
-            // CR, LF and ETX (0x03) are shown as escape text so that a raw reply fits on one log
-            // line.
             return text.Replace("\r", "\\r")
                       .Replace("\n", "\\n")
                       .Replace("\x03", "\\x03");
         }
 
-        /// <summary>
-        /// Обновляет пользовательский интерфейс на основе данных ТС
-        /// </summary>
+        // 🔥 ПОДКЛЮЧЕНИЕ К UI
         private void UpdateUIWithTSData(TSData data)
         {
+            // Marshals to the UI thread; Invoke blocks the caller, which holds the buffer lock at
+            // that point.
             if (mainForm.InvokeRequired)
             {
-                // Re-enters itself on the UI thread, and the caller waits until it has run.
-                mainForm.Invoke((Action)(() => UpdateUIWithTSData(data)));
+                mainForm.Invoke(new Action(() => UpdateUIWithTSData(data)));
             }
             else
             {
+                // 🔥 ТОЛЬКО ФИКСИРУЕМ ИНФОРМАЦИЮ
                 if (data.HasValidMeasurement)
                 {
-                    mainForm.LogEvent($"📏 Измерение: D={data.Distance:F3}m, " +
-                                   $"HZ={GeoCalc.RadiansToDegrees(data.HorizontalAngle):F4}°, " +
-                                   $"V={GeoCalc.RadiansToDegrees(data.VerticalAngle):F4}°");
+                    mainForm.LogEvent($"📏 Измерение: D={data.Distance:F3}m, HZ={GeoCalc.RadiansToDegrees(data.HorizontalAngle):F4}°, V={GeoCalc.RadiansToDegrees(data.VerticalAngle):F4}°");
                 }
             }
         }
     }
-
-/// <summary>
-/// Класс устройства
-/// </summary>
-public class TempDevice : IDevice
-{
-    /// <summary>
-    /// Reports itself as a disconnected serial device. Connect, disconnect and send never act and
-    /// always return false, and neither event is raised in this class.
-    /// </summary>
-    public string DeviceId { get; set; }
-    public string DeviceType { get; set; }
-    public DeviceStatus Status => DeviceStatus.Disconnected;
-    public bool IsConnected => false;
-    public ConnectionType ConnectionType => ConnectionType.Serial;
-    
-    public event EventHandler<DeviceDataReceivedEventArgs> DataReceived;
-    public event EventHandler<DeviceStatusChangedEventArgs> StatusChanged;
-    
-    public Task<bool> ConnectAsync() => Task.FromResult(false);
-    public Task<bool> DisconnectAsync() => Task.FromResult(false);
-    public Task<bool> SendCommandAsync(string command, object parameters = null) => Task.FromResult(false);
 }
