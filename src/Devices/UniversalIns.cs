@@ -50,15 +50,14 @@ namespace TelteVio.Devices
 
             try
             {
-                byte[] commandString = command;
                 if (parameters != null)
                 {
                 }
 
-                byte[] payload = new byte[commandString.Length + 2];
-                Buffer.BlockCopy(commandString, 0, payload, 0, commandString.Length);
-                payload[commandString.Length] = (byte)'\r';
-                payload[commandString.Length + 1] = (byte)'\n';
+                byte[] payload = new byte[command.Length + 2];
+                Buffer.BlockCopy(command, 0, payload, 0, command.Length);
+                payload[command.Length] = (byte)'\r';
+                payload[command.Length + 1] = (byte)'\n';
                 int bytesSent = await Connection.SendAsync(payload);
                 return bytesSent > 0;
             }
