@@ -701,7 +701,7 @@ public class NmeaDataProcessor
                     // Fallback: Старый способ
                     string wkt2 = rtkDevice.GetWkt2();
                     var localCoordinates = TransformCoordinates_RTCM(
-                        longitude, latitude, altitude,
+                        latitude, longitude, altitude,
                         wkt2,
                         rtkDevice.WktConverter);
                         currentGpsData.LocalX = localCoordinates.Item1;

@@ -345,6 +345,7 @@ namespace TelteVio
                     mainForm.ChangeItemTextColor(0, Color.White); // Устанавливаем белый цвет текста
                 }
                 batteryCheckTimer.Stop();
+                _connectionMonitorTimer.Stop();
             }
             else
             {
@@ -365,6 +366,9 @@ namespace TelteVio
                     tsProtocol = new TS_protocol(ComboBox1.SelectedItem.ToString(), this, mainForm);
                     _commandService = new TSCommandService(serialPort, tsProtocol, message => mainForm.LogEvent(message));
                     batteryCheckTimer.Start(); // Начать проверку заряда батареи
+                    // As in ConnectTS: the monitor measures silence from the moment of connecting.
+                    _lastSuccessfulCommunication = DateTime.Now;
+                    _connectionMonitorTimer.Start();
                 }
                 catch (Exception ex)
                 {

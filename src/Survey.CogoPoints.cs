@@ -54,11 +54,9 @@ namespace TelteVio
             {
                 Console.WriteLine($"Пакетное создание завершено. Успешно: {result.CreatedCount}, Ошибок: {result.FailedCount}");
                 
-                // Очищаем обработанные точки из очереди
-                if (result.CreatedCount > 0)
-                {
-                    _pendingPoints.Clear();
-                }
+                // Очищаем обработанные точки из очереди. Points that failed stay queued for
+                // another try.
+                _pendingPoints.RemoveAll(result.CreatedPoints.Contains);
             }
             
             // Errors are logged whether or not anything was created; a batch that created nothing

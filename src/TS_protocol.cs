@@ -2921,7 +2921,7 @@ public class TS_protocol
                         prismConstStr = (prismSign + splitPart.Substring(0, splitPart.Length - 3)).Trim();
                         if (response.EndsWith("-"))
                         {
-                            prismConstStr = "-" + splitPart.Substring(0, splitPart.Length - 5);
+                            prismConstStr = "-" + splitPart.Substring(0, splitPart.Length - 3);
                         }
                     }
 

@@ -73,6 +73,14 @@ namespace TelteVio
                             z = altitude - heightCorrection; // Высота по Красовскому 1942 = Высота по WGS-84 - поправка
                         }
 
+                        // 4. Применяем параметры коррекции, как в основном пути
+                        if (_currentCorrectParams != null && _currentCorrectParams.HasValue)
+                        {
+                            x += _currentCorrectParams.Dx;
+                            y += _currentCorrectParams.Dy;
+                            z += _currentCorrectParams.Dh;
+                        }
+
                         return (x, y, z);
                     }
                 }
@@ -245,8 +253,8 @@ namespace TelteVio
                 // Специальная обработка для 4-параметрических преобразований
                 if (_currentFourParams != null && _currentFourParams.Use)
                 {
-                    // The four-parameter path returns here, so the correction parameters applied
-                    // further down never reach these results.
+                    // The four-parameter path returns here and applies the correction
+                    // parameters itself.
                     return TransformWithFourParams(latitude, longitude, altitude, crsType, processedCrs);
                 }
 

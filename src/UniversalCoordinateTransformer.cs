@@ -45,9 +45,8 @@ namespace TelteVio
             double latitude, double longitude, double altitude,
             CrsType crsType, string processedCrs)
         {
-            // Used instead of the general path whenever four-parameter fitting is enabled. Only
-            // the four-parameter step and the height fitting run here; the CorrectParams shift is
-            // never applied in this path.
+            // Used instead of the general path whenever four-parameter fitting is enabled. The
+            // four-parameter step, the height fitting and the CorrectParams shift run here.
             using (var wgs84 = new SpatialReference(""))
             {
                 wgs84.SetWellKnownGeogCS("WGS84");
@@ -81,6 +80,14 @@ namespace TelteVio
                             // computed by GDAL is discarded. Without height fitting, z stays as
                             // GDAL returned it.
                             z = altitude - correction;  // Для трансформации из WGS84: вычитаем!
+                        }
+
+                        // The CorrectParams shift is added last, as in the general path.
+                        if (_currentCorrectParams != null && _currentCorrectParams.HasValue)
+                        {
+                            x += _currentCorrectParams.Dx;
+                            y += _currentCorrectParams.Dy;
+                            z += _currentCorrectParams.Dh;
                         }
 
                         return (x, y, z);
@@ -322,10 +329,11 @@ namespace TelteVio
             if (rtcmConverter != null && rtcmConverter.HasGrid)
             {
                 // The grid is sampled at the WGS84 input position, not at the transformed
-                // coordinates. The height below replaces the one returned above, so the height
-                // fitting and the Dh shift from TransformFromWgs84 are dropped whenever a grid is
-                // present.
-                double dH = rtcmConverter.InterpolateGridHeight(longitude, latitude);
+                // coordinates. As for TransformFromWgs84, NmeaDataProcessor passes the longitude
+                // first, so it arrives in latitude. The height below replaces the one returned
+                // above, so the height fitting and the Dh shift from TransformFromWgs84 are
+                // dropped whenever a grid is present.
+                double dH = rtcmConverter.InterpolateGridHeight(latitude, longitude);
                 // Высота в целевой системе: исходная высота минус поправка грида
                 z = altitude - dH;
 

@@ -359,9 +359,9 @@ namespace TelteVio.AutoCAD
 
         public async Task SetFrontViewAsync()
         {
-            // The direction vector (0, 1, 0) is passed to SetViewDirectionAsync unchanged.
-            // SetRightViewAsync passes (1, 0, 0) the same way.
-            await SetViewDirectionAsync(0, 1, 0);
+            // The view direction points from the target towards the viewer, so the front view
+            // looks from the south: (0, -1, 0). SetRightViewAsync looks from the east, (1, 0, 0).
+            await SetViewDirectionAsync(0, -1, 0);
         }
 
         public async Task SetRightViewAsync()
@@ -810,7 +810,8 @@ namespace TelteVio.AutoCAD
                 Success = command.CreatedCount > 0,
                 CreatedCount = command.CreatedCount,
                 FailedCount = command.FailedCount,
-                Errors = command.Errors
+                Errors = command.Errors,
+                CreatedPoints = command.CreatedPoints
             };
         }
 
@@ -843,6 +844,7 @@ namespace TelteVio.AutoCAD
             /// CreateCogoPointsAsync, however, replaces it with the command's Errors.
             /// </summary>
             public List<string> Errors { get; set; } = new List<string>();
+            public List<CogoPointData> CreatedPoints { get; set; } = new List<CogoPointData>();
         }
 
         public class ExportPointsResult

@@ -10,6 +10,7 @@ namespace TelteVio.AutoCAD
         public List<CogoPointData> Points { get; set; }
         public List<string> Errors { get; private set; } = new List<string>();
         public int CreatedCount { get; private set; }
+        public List<CogoPointData> CreatedPoints { get; } = new List<CogoPointData>();
         public int FailedCount { get; private set; }
 
         public void Execute(acad acadInstance)
@@ -38,6 +39,7 @@ namespace TelteVio.AutoCAD
                         // Counters are never reset, so running the same instance twice adds to the
                         // previous totals.
                         CreatedCount++;
+                        CreatedPoints.Add(point);
                         Console.WriteLine($"[CreateMultipleCogoPointsCommand] Создана точка: {point.Description}");
                     }
                     else

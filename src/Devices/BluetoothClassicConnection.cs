@@ -168,10 +168,11 @@ namespace TelteVio.Devices
                 catch (Exception ex)
                 {
                     // An error after cancellation comes from the stream being closed during
-                    // shutdown, so it is not reported.
+                    // shutdown, so it is not reported. Any other read error ends the link.
                     if (!cancellationToken.IsCancellationRequested)
                     {
                         OnErrorOccurred($"Bluetooth read error: {ex.Message}");
+                        OnConnectionStateChanged(false);
                     }
                     break;
                 }

@@ -236,8 +236,6 @@ namespace TelteVio.Devices
                     {
                         // 0 байт = соединение закрыто удаленным хостом
                         OnErrorOccurred("TCP connection closed by remote host");
-                        // Only a remote close raises the disconnected state here; read errors
-                        // report the error but leave IsConnected as it was.
                         OnConnectionStateChanged(false);
                         break;
                     }
@@ -249,10 +247,12 @@ namespace TelteVio.Devices
                 catch (Exception ex)
                 {
                     // An error after cancellation comes from DisconnectAsync closing the stream, so
-                    // it is not reported.
+                    // it is not reported. Any other read error, such as a reset link, ends the
+                    // connection as a remote close does.
                     if (!cancellationToken.IsCancellationRequested)
                     {
                         OnErrorOccurred($"TCP read error: {ex.Message}");
+                        OnConnectionStateChanged(false);
                     }
                     break;
                 }

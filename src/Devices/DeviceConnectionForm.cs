@@ -48,9 +48,9 @@ namespace TelteVio.Devices
         private Button _btnRefreshBluetooth;
 
         /// <summary>
-        /// Guarded by _bluetoothLoadLock; true while LoadPairedBluetoothDevices is running a scan.
+        /// Guarded by _bluetoothLoadLock; the list LoadPairedBluetoothDevices is filling, or null.
         /// </summary>
-        private bool _isBluetoothLoading = false;
+        private ComboBox _bluetoothLoadingDevice;
         private readonly object _bluetoothLoadLock = new object();
 
         public DeviceConnectionForm(IDevice device, List<DeviceSettings> allSettings)
@@ -1362,8 +1362,8 @@ namespace TelteVio.Devices
 
         /// <summary>
         /// Replaces the registered device with one built from the current UI values, keeping the
-        /// same DeviceId. Errors are logged and not rethrown, so a caller goes on to connect by id
-        /// whether or not the rebuild succeeded.
+        /// same DeviceId. Errors, and a device that could not be built, are logged and thrown, so
+        /// the caller shows them instead of connecting by id.
         /// </summary>
         private async Task RecreateDeviceWithNewSettings()
         {
@@ -1419,6 +1419,10 @@ namespace TelteVio.Devices
                     }
 
                     Console.WriteLine($"✅ Устройство успешно пересоздано: {_device.DeviceId}");
+                }
+                else
+                {
+                    throw new InvalidOperationException($"Не удалось создать устройство {deviceId}");
                 }
             }
             catch (Exception ex)
@@ -1685,22 +1689,22 @@ namespace TelteVio.Devices
         }
 
         /// <summary>
-        /// Fills cmbDevice with paired devices from a background scan. Only one load runs at a
-        /// time. A call made while another load is running returns at once and leaves the list to
-        /// the running one.
+        /// Fills cmbDevice with paired devices from a background scan. A call for the list that is
+        /// being loaded returns at once and leaves it to the running load; the list of a rebuilt
+        /// panel gets its own load.
         /// </summary>
         private async Task LoadPairedBluetoothDevices(ComboBox cmbDevice)
         {
             lock (_bluetoothLoadLock)
             {
-                if (_isBluetoothLoading)
+                if (_bluetoothLoadingDevice == cmbDevice)
                 {
                     Console.WriteLine("⚠️ Загрузка Bluetooth уже выполняется, пропускаем");
-                    // This return sits before the try, so the finally that clears the flag runs
+                    // This return sits before the try, so the finally that clears the field runs
                     // only for the call that set it.
                     return;
                 }
-                _isBluetoothLoading = true;
+                _bluetoothLoadingDevice = cmbDevice;
             }
 
             try
@@ -1716,7 +1720,8 @@ namespace TelteVio.Devices
                 if (cmbDevice == null || cmbDevice.IsDisposed)
                 {
                     Console.WriteLine("⚠️ ComboBox уничтожен, отмена загрузки Bluetooth");
-                    // This return is inside the try, so the finally still clears the loading flag.
+                    // This return is inside the try, so the finally still clears the loading
+                    // field.
                     return;
                 }
 
@@ -1802,7 +1807,7 @@ namespace TelteVio.Devices
                 }
                 lock (_bluetoothLoadLock)
                 {
-                    _isBluetoothLoading = false;
+                    if (_bluetoothLoadingDevice == cmbDevice) _bluetoothLoadingDevice = null;
                 }
             }
         }

@@ -37,6 +37,9 @@ namespace TelteVio.Devices
             if (!_ntripToGnssMap.ContainsKey(ntripId))
             {
                 _ntripToGnssMap[ntripId] = gnssDevice;
+                // Like the GNSS handler above, it stays attached after UnregisterDevice and then
+                // finds no entry.
+                ntripConnection.DataReceived += (s, data) => OnNtripDataReceived(ntripId, data);
             }
 
             Console.WriteLine($"Зарегистрирована пересылка: GNSS {gnssId} <-> NTRIP {ntripId}");

@@ -423,27 +423,27 @@ namespace TelteVio.Devices
             System.Diagnostics.Debug.WriteLine($"1023 DF190-191 (offset {bitOffset}): Horiz={result.HasHorizontalShifts}, Vert={result.HasVerticalShifts}");
             bitOffset += 2;
 
-            // DF192: Latitude of Transformation Origin φ0 (21 bits signed, scale=1e-11 deg)
+            // DF192: Latitude of Transformation Origin φ0 (21 bits signed, scale=0.5 arc-second)
             long originLatRaw = ExtractSignedBits(data, bitOffset, 21);
-            // Raw 1,000,000 gives 0.00001°.
-            result.OriginLatitude = originLatRaw * 1e-11;
+            // Stored in degrees: raw 7200 gives 1°.
+            result.OriginLatitude = originLatRaw * 0.5 / 3600.0;
             System.Diagnostics.Debug.WriteLine($"1023 DF192 φ0 (offset {bitOffset}): raw={originLatRaw}, scaled={result.OriginLatitude}°");
             bitOffset += 21;
 
-            // DF193: Longitude of Transformation Origin λ0 (22 bits signed, scale=1e-11 deg)
+            // DF193: Longitude of Transformation Origin λ0 (22 bits signed, scale=0.5 arc-second)
             long originLonRaw = ExtractSignedBits(data, bitOffset, 22);
-            result.OriginLongitude = originLonRaw * 1e-11;
+            result.OriginLongitude = originLonRaw * 0.5 / 3600.0;
             System.Diagnostics.Debug.WriteLine($"1023 DF193 λ0 (offset {bitOffset}): raw={originLonRaw}, scaled={result.OriginLongitude}°");
             bitOffset += 22;
 
-            // DF194: Latitude Extension Δφ (12 bits unsigned)
+            // DF194: Latitude Extension Δφ (12 bits unsigned, scale=0.5 arc-second)
             long extLatRaw = ExtractBits(data, bitOffset, 12);
-            result.ExtensionLatitude = extLatRaw * 1e-11;
+            result.ExtensionLatitude = extLatRaw * 0.5 / 3600.0;
             bitOffset += 12;
 
-            // DF195: Longitude Extension Δλ (12 bits unsigned)
+            // DF195: Longitude Extension Δλ (12 bits unsigned, scale=0.5 arc-second)
             long extLonRaw = ExtractBits(data, bitOffset, 12);
-            result.ExtensionLongitude = extLonRaw * 1e-11;
+            result.ExtensionLongitude = extLonRaw * 0.5 / 3600.0;
             System.Diagnostics.Debug.WriteLine($"1023 DF194-195 (offset {bitOffset - 12}): Δφ={result.ExtensionLatitude}°, Δλ={result.ExtensionLongitude}°");
             bitOffset += 12;
 

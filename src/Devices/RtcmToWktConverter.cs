@@ -461,9 +461,15 @@ namespace TelteVio.Devices
 
         private double InterpolateEllipsoidalGrid(double longitude, double latitude)
         {
-            var points = _ellipsoidalGrid.Points;
+            // The 16 points stand four to a row, idx % 4 eastwards and idx / 4 northwards, centred
+            // on the origin (index 1.5, 1.5); the extension spans the grid, three spacings. The
+            // position is put in the same index units, so nearer points weigh more.
+            var grid = _ellipsoidalGrid;
+            double col = 1.5 + (longitude - grid.OriginLongitude) * 3 / grid.ExtensionLongitude;
+            double row = 1.5 + (latitude - grid.OriginLatitude) * 3 / grid.ExtensionLatitude;
+            var points = grid.Points;
             var distances = points
-                .Select((p, idx) => new { Index = idx, Point = p, DistSq = Math.Pow(idx % 4 - 1.5, 2) + Math.Pow(idx / 4 - 1.5, 2) })
+                .Select((p, idx) => new { Index = idx, Point = p, DistSq = Math.Pow(idx % 4 - col, 2) + Math.Pow(idx / 4 - row, 2) })
                 .OrderBy(x => x.DistSq)
                 .Take(10)
                 .ToList();

@@ -229,6 +229,9 @@ namespace TelteVio.Tests
             double y = ((double[])(object)doc.GetVariable("VIEWCTR"))[1];
             Click(form.Button28);                              // pan up
             Assert.True(TestEnv.Loop(() => ((double[])(object)doc.GetVariable("VIEWCTR"))[1] > y));
+            // The front view looks from the south: the view direction points from the target to -Y.
+            var front = form.survey.SetFrontView();
+            Assert.True(TestEnv.Loop(() => front.IsCompleted && ((double[])(object)doc.GetVariable("VIEWDIR"))[1] < 0));
             foreach (var b in new[] { form.Button32, form.Button29, form.Button31, form.button5, form.button7, form.Button30,
                 form.Button34, form.Button35, form.Button37, form.Button36, form.Button47, form.Button46, form.Button39,
                 form.Button33, form.button19, form.button27, form.button20, form.top_view, form.Button41, form.Button44, form.Button38, form.Button42 })

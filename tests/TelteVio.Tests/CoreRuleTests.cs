@@ -85,6 +85,22 @@ namespace TelteVio.Tests
         }
 
         [Fact]
+        public void XmlSystemWithFourParametersAlsoTakesItsCorrectionShifts()
+        {
+            string Xml(string correct) => "<CoordinateSystem><Name>T</Name><CoordinateSystem_EllipsoidParameter><Name>WGS84</Name><Axis>6378137</Axis>" +
+                "<ReciprocalofFlatRate>298.257223563</ReciprocalofFlatRate></CoordinateSystem_EllipsoidParameter><CoordinateSystem_ProjectParameter>" +
+                "<Type>221</Type><CentralMeridian>0.6806784082777885</CentralMeridian><Ty>500000</Ty><TK>1</TK></CoordinateSystem_ProjectParameter>" +
+                "<CoordinateSystem_FourParameter><Use>1</Use><Ck>1</Ck></CoordinateSystem_FourParameter>" + correct + "</CoordinateSystem>";
+            var transformer = new UniversalCoordinateTransformer();
+            var plain = transformer.TransformFromWgs84(39.2, 55.0, 100.0, Xml(""));
+            var shifted = transformer.TransformFromWgs84(39.2, 55.0, 100.0, Xml("<CoordinateSystem_CorrectParameter><Use>1</Use><Dx>1.5</Dx><Dy>1.5</Dy><Dh>0.25</Dh></CoordinateSystem_CorrectParameter>"));
+            Assert.Equal(512798.817, plain.latitude, 3); // easting of 39.2°E, 55°N on the 39° meridian
+            Assert.Equal(plain.latitude + 1.5, shifted.latitude, 6);
+            Assert.Equal(plain.longitude + 1.5, shifted.longitude, 6);
+            Assert.Equal(plain.altitude + 0.25, shifted.altitude, 6);
+        }
+
+        [Fact]
         public void RtcmLambertParametersProjectWithLambertNotTransverseMercator()
         {
             // 1021 with a zero shift and 1026 (LCC 2SP on WGS84), as UniversalRTK hands them on.
@@ -98,6 +114,22 @@ namespace TelteVio.Tests
             var local = transformer.TransformWgs84ToLocal(39.5, 45.2, 0);
             Assert.Equal(539280.043, local[0], 2);
             Assert.Equal(22344.614, local[1], 2);
+        }
+
+        [Fact]
+        public void RtcmGridHeightIsTakenAtThePosition()
+        {
+            // 1023: origin 45°N 39°E (raw units of 0.5"), 0.3° across, point i 0.001·i m high (i % 4 east, i / 4 north).
+            var fields = new List<long> { 1023, 12, 1, 8, 0, 1, 1, 1, 45 * 7200, 21, 39 * 7200, 22, 2160, 12, 2160, 12, 0, 8, 0, 8, 0, 15 };
+            for (int i = 0; i < 16; i++) fields.AddRange(new long[] { 0, 9, 0, 9, i * 10, 9 });
+            fields.AddRange(new long[] { 0, 2, 0, 2, 0, 3, 0, 3, 0, 16 });
+            var grid = (TelteVio.Devices.EllipsoidalGridResiduals)new TelteVio.Devices.RtcmParser().ParseMessage(DeviceJobTests.Frame(fields.ToArray()));
+
+            // As UniversalRTK hands it on; the height correction of a grid point is its own.
+            var converter = new TelteVio.Devices.RtcmToWktConverter();
+            converter.UpdateEllipsoidalGrid(grid);
+            Assert.Equal(0.000, converter.InterpolateGridHeight(38.85, 44.85), 6);
+            Assert.Equal(0.003, converter.InterpolateGridHeight(39.15, 44.85), 6);
         }
     }
 }

@@ -74,8 +74,16 @@ namespace TelteVio.Tests
         /// <summary>Sends to the latest link.</summary>
         public void Send(string text) { TcpClient c; lock (clients) c = clients.Last(); Send(c.GetStream(), text); }
 
-        /// <summary>Drops every link, as a device switched off.</summary>
-        public void Drop() { lock (clients) foreach (var c in clients) c.Close(); }
+        /// <summary>Drops every link, as a device switched off; a reset drops it without the closing handshake.</summary>
+        public void Drop(bool reset = false)
+        {
+            lock (clients)
+                foreach (var c in clients)
+                {
+                    if (reset) c.Client.LingerState = new LingerOption(true, 0);
+                    c.Client.Close();
+                }
+        }
 
         public void Dispose() { Drop(); listener.Stop(); }
     }
@@ -271,6 +279,9 @@ namespace TelteVio.Tests
                 Find<ComboBox>(dialog, c => c.Name == "cmbProtocolType").SelectedItem = "Topcon 1";
                 Click(dialog, "Подкл.");
                 Assert.True(TestEnv.WaitFor(() => form.IsTacheometerAvailable));
+                // A 0.1 mm reply (angles only) ending in '-' carries a negative prism constant.
+                station.Send("(+000000000m09015300+12345300d+0000000+030123-\r\n");
+                Assert.True(TestEnv.WaitFor(() => form.label12.Text == "-30"), form.label12.Text);
 
                 form.surv("TS1", "");
                 TestEnv.WaitFor(() => File.Exists(LogFile) && File.ReadAllText(LogFile).Contains(",TS1,"));
@@ -332,10 +343,19 @@ namespace TelteVio.Tests
                 station.Drop();
                 Assert.True(TestEnv.WaitFor(() => !form.IsTacheometerAvailable && ListShows("Отключено")));
             }
+            // A link reset under a pending read is a dropped link too.
+            using (var station = new Peer())
+            {
+                Connect("TotalStation", "127.0.0.1", station.Port, "Sokkia/Topcon");
+                Assert.True(TestEnv.WaitFor(() => station.Accepted == 1));
+                station.Drop(reset: true);
+                Func<string> shown = () => string.Join(",", form.deviceList.Items.Cast<ListViewItem>().Select(i => i.SubItems[2].Text));
+                Assert.True(TestEnv.WaitFor(() => shown() == "Отключено,Отключено"), shown());
+            }
         }
 
         /// <summary>An RTCM 3 frame of the given fields (value, bits), most significant bit first, with its CRC-24Q.</summary>
-        static byte[] Frame(params long[] fields)
+        internal static byte[] Frame(params long[] fields)
         {
             var bits = new List<bool>();
             for (int i = 0; i < fields.Length; i += 2)
@@ -438,6 +458,23 @@ namespace TelteVio.Tests
                     Assert.Equal(atEnd, forwarded());
                 }
                 finally { ggaTimer.Dispose(); stream?.Dispose(); }
+            }
+        }
+
+        [Fact]
+        public void ForwarderHandsTheCastersDataToTheRegisteredReceiver()
+        {
+            Start();
+            using (var caster = new Peer())
+            using (var rover = new Peer())
+            {
+                caster.Reply = (s, line) => { if (line.StartsWith("GET /MP1 ")) Peer.Send(s, Helmert); };
+                var gnss = Connect("GNSS", "127.0.0.1", rover.Port);
+                var ntrip = new NtripConnection("127.0.0.1", caster.Port, "MP1", "u", "p");
+                NtripDataForwarder.RegisterConnection(gnss, ntrip);
+                _ = ntrip.ConnectAsync();
+                try { Assert.True(TestEnv.WaitFor(() => rover.Got.Contains(Encoding.GetEncoding(28591).GetString(Helmert)))); }
+                finally { _ = ntrip.DisconnectAsync(); }
             }
         }
     }

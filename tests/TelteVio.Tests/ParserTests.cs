@@ -3,7 +3,7 @@ using Xunit;
 
 namespace TelteVio.Tests
 {
-    // Rules the GNSS stream rests on: the $laser checksum and the $INS.NAVI fields.
+    // Rules the GNSS stream rests on: the $laser and $INS.NAVI checksums and fields.
     public class ParserTests
     {
         [Fact]
@@ -24,11 +24,14 @@ namespace TelteVio.Tests
         public void InsNaviLineGivesPositionAttitudeAndSolution()
         {
             var p = new InsNaviParser();
-            Assert.True(p.Parse("$INS.NAVI,345600.00,55.752057,37.609463,150.123,0.01,0.02,0.00,0.0100,0.0200,1.5708,0,0,0,0,0,0,0,0,1024,001E0400*00"));
+            Assert.True(p.Parse("$INS.NAVI,345600.00,55.752057,37.609463,150.123,0.01,0.02,0.00,0.0100,0.0200,1.5708,0,0,0,0,0,0,0,0,1024,001E0400*1E"));
             Assert.Equal(55.752057, p.Latitude, 6);
             Assert.Equal(37.609463, p.Longitude, 6);
             Assert.Equal(1.5708, p.PathRad, 4);
             Assert.True(p.HasSolution);
+
+            // One character changed on the line (…752058…): the checksum no longer matches.
+            Assert.False(p.Parse("$INS.NAVI,345600.00,55.752058,37.609463,150.123,0.01,0.02,0.00,0.0100,0.0200,1.5708,0,0,0,0,0,0,0,0,1024,001E0400*1E"));
         }
     }
 }
