@@ -318,17 +318,15 @@ namespace TelteVio
 
             try
             {
-                // The text after '*' is the hex XOR of the characters between '$' and '*', as in
-                // NMEA; a sentence whose checksum does not match is rejected. A '*' at index 0 is
-                // ignored. Without a '*', Checksum keeps its previous value.
+                // The text after '*' is the hex XOR of the characters between '$' and '*', checked
+                // as the $laser sentences are; a mismatch is rejected. A '*' at index 0 is ignored.
+                // Without a '*', Checksum keeps its previous value.
                 int checksumPos = message.LastIndexOf('*');
                 if (checksumPos > 0)
                 {
                     Checksum = message.Substring(checksumPos + 1);
                     message = message.Substring(0, checksumPos);
-                    int sum = 0;
-                    foreach (char c in message.Substring(1)) sum ^= (byte)c;
-                    if (!int.TryParse(Checksum, System.Globalization.NumberStyles.HexNumber, null, out int given) || given != sum)
+                    if (!new LaserMessageParser().ValidateChecksum(message, Checksum))
                         return false;
                 }
 
